@@ -1,0 +1,9 @@
+using NSS;
+
+namespace NSSModel
+{
+    /// <summary>
+    /// Called on the GUI thread when a feature starts running, with its name and handle.
+    /// </summary>
+    public delegate void SetFeatureRunningContextInGUIThread(string FeatureName, object hFeature);
+}
