@@ -1,4 +1,3 @@
-using INI;
 
 namespace NSSModel
 {

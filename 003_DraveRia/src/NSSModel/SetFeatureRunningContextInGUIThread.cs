@@ -1,4 +1,3 @@
-using NSS;
 
 namespace NSSModel
 {
