@@ -7,16 +7,14 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
-using DraveRia.NSSModel;
+using NSSModel;
 using System.Runtime;
 using System.Net.Sockets;
-using INIFile;
 using System.Threading;
 using Microsoft.Win32;
 using System.IO;
 using System.Security.Permissions;
 using System.Security;
-using ConnectionAP;
 
 // for ScanDevice
 using System.Management;
@@ -1227,7 +1225,7 @@ namespace DraveRia
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
 
-                if (type == UpdateTxChecker.SendingDataType.kFwUpdate)
+                if (type == UpdateTxChecker.SendingDataType.kPS_FWD)
                 {
                     // fwUpdate picks which result counts. A completion of the other task type is
                     // ignored, so a late callback from an earlier run cannot move the current one
@@ -1260,7 +1258,7 @@ namespace DraveRia
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
 
-                if (type == UpdateTxChecker.SendingDataType.kFwUpdate)
+                if (type == UpdateTxChecker.SendingDataType.kPS_FWD)
                 {
                     if (fwUpdate)
                     {

@@ -26,6 +26,7 @@ namespace DraveRia
 
         List<UIControlConfigInfo> m_ControlList = new List<UIControlConfigInfo>();
         private int mType = 0; //0:PassCode, 1:ActivateWindow
+        public enum passCodeWindowMode { TxPairing = 0, ReceiverActivate = 1 }
 
         public PassCodeWindow(int type)
         {

@@ -739,7 +739,7 @@ namespace DraveRia
                 // On success the process ends right after the user acknowledges the result,
                 // killing the CivetWeb32 processes first, as on restart.
                 unregResultParam unregResult = Examination.UnregProduct();
-                if (unregResult == unregResultParam.unregSucceeded)
+                if (unregResult == unregResultParam.UNREG_SUCCESS)
                 {
                     imessageWindow.CustomMessageShow(GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TRANSFER_SUCCESS", "SettingWindow", "Transfer Successfully!!"), MessageWindow.TextBoxAlignment.Left, MessageWindow.CustomMessageCondition.OnlyOK, null, null);
                     foreach (Process proc in Process.GetProcessesByName("CivetWeb32"))

@@ -887,9 +887,9 @@ namespace DraveRia
             {
                 InitWindow.m_StandbyWin.set_softap_status(AP_Status);
             }
-            else if (InitWindow.m_StandbyWinZaldador != null)
+            else if (InitWindow.m_StandbyWinNewi3 != null)
             {
-                InitWindow.m_StandbyWinZaldador.set_softap_status(AP_Status);
+                InitWindow.m_StandbyWinNewi3.set_softap_status(AP_Status);
             }
 
         }

@@ -1,5 +1,4 @@
 using System;
-using WlanStaticApi;
 
 namespace TalviVel
 {

@@ -99,18 +99,18 @@ namespace DraveRia
             var wih = new WindowInteropHelper(this);
             // WS_EX_TOOLWINDOW is ORed into the existing extended style so other style bits are
             // kept; a tool window stays out of the Alt+Tab list.
-            int trans = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, TalviVel.User32Api.GWL_EXSTYLE);
-            trans = trans | TalviVel.User32Api.WS_EX_TOOLWINDOW;
-            TalviVel.User32Api.SetWindowLong(wih.Handle, TalviVel.User32Api.GWL_EXSTYLE, (IntPtr)trans);            
+            int trans = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE);
+            trans = trans | (int)TalviVel.User32Api.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+            TalviVel.User32Api.SetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)trans);            
             ShowInTaskbar = false;
         }
 
         private void BecomeNormalWin()
         {
             var wih = new WindowInteropHelper(this);
-            int trans = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, TalviVel.User32Api.GWL_EXSTYLE);
-            trans = trans & ~TalviVel.User32Api.WS_EX_TOOLWINDOW;
-            TalviVel.User32Api.SetWindowLong(wih.Handle, TalviVel.User32Api.GWL_EXSTYLE, (IntPtr)trans);            
+            int trans = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE);
+            trans = trans & ~(int)TalviVel.User32Api.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+            TalviVel.User32Api.SetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)trans);            
             ShowInTaskbar = false;
         }
 
@@ -259,7 +259,7 @@ namespace DraveRia
                NSSModel.NSSService service = NSSModel.NSSService.GetDefaultNSSService();
                // Entering and leaving full view are only reported to the admin in UCControl mode;
                // MultiView is reported as leaving full view.
-               if (service.ConferenceControlMode == NSSModel.NSSService.ConferenceMode.UCControl)
+               if (service.ConferenceControlMode == (int)PeerMedia.NSS_ConferenceControlMode.NSS_CONFERENCE_CTRLMODE_RESTRICTED)
                {
                    if (inform.ViewModeChanged == PeerMedia.NSInformViewInformManaged.ViewMode.FullView)
                        service.SendEnterFullViewModeCMD2Admin(inform.ID);

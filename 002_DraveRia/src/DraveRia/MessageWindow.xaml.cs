@@ -201,7 +201,7 @@ namespace DraveRia
         /// Blocks until the window closes. Returns Yes or No from the buttons or the close icon,
         /// and None if the window closes any other way.
         /// </summary>
-        public CustomMessageResult CustomMessageShow(string message, TextBoxAlignment textAlignment, CustomMessageCondition condition, string confirmString, string cancelString)
+        public CustomMessageResult CustomMessageShow(string message, TextBoxAlignment textAlignment, CustomMessageCondition condition, string confirmString = null, string cancelString = null)
         {
 			switch(condition)
 			{

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Collections.Generic;
-using QuateRenNssServer;
-using NS_Share_Lib;
 using PeerMedia;
 
 namespace NSSModel

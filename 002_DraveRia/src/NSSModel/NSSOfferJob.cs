@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Ink;
 using Validator;
 using System.Windows.Threading;
-using INIFile;
 using PeerMedia;
 
 namespace NSSModel

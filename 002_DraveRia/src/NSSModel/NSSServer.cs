@@ -259,7 +259,7 @@ namespace NSSModel
             g_NSSServer = this;
             // One delegate instance is kept so the same object can be added to and later removed
             // from each joiner's FeatureIncoming.
-            m_JoinerFeatureIncomingEventHandler = new FeatureIncomingEventHandler(OnJoinersFeatureIncoming);
+            m_JoinerFeatureIncomingEventHandler = new NSSJoiner.FeatureIncomingEventHandler(OnJoinersFeatureIncoming);
         }
 
         /// <summary>
@@ -1851,7 +1851,7 @@ namespace NSSModel
 
         private NSSJoiner m_Self = null;
 
-        FeatureIncomingEventHandler m_JoinerFeatureIncomingEventHandler;
+        NSSJoiner.FeatureIncomingEventHandler m_JoinerFeatureIncomingEventHandler;
 
     }
 

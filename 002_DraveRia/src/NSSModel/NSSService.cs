@@ -12,7 +12,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using System.Reflection;
 using DraveRia;
-using WindowsHelper;
 using WOSI.Utilities;
 
 namespace NSSModel

@@ -12,7 +12,7 @@ using System.Windows.Threading;
 using System.Security.Cryptography;
 
 using TalviVel;
-using TalviVel.Wlan;
+using static TalviVel.Wlan;
 
 namespace TalviVel
 {

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.IO;
 using TalviVel;
+using NSSModel;
 
 namespace DraveRia {
     /// <summary>

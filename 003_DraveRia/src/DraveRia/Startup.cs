@@ -5,7 +5,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using NSSModel;
-using IxroVo;
+using PeerMedia;
 using System.IO;
 using TalviVel;
 using System;
