@@ -16,8 +16,6 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 
 using NSSModel;
-using PMPlayerManaged;
-using PMViewShareMessage;
 using TalviVel;
 using static TalviVel.Wlan;
 using DraveRia;

@@ -418,7 +418,7 @@ namespace DraveRia
                         // Rect is in device pixels, and dividing by the DPI factor gives WPF
                         // units. For example, width 1920 at factor 1.5 gives 1280. The size is
                         // left unchanged when a factor is zero, to avoid dividing by it.
-                        NSSModel.DpiConverter.GetDpiFactor(this, out screenFactorX, out screenFactorY);
+                        NSSModel.DpiConverter.GetDpiFactor(this, ref screenFactorX, ref screenFactorY);
                         if (screenFactorX != 0 && screenFactorY != 0)
                         {
                             border.Width = borderViewInform.Rect.width / screenFactorX;
@@ -451,7 +451,7 @@ namespace DraveRia
                         Border border = pair.Key;
                         double screenFactorX = 0;
                         double screenFactorY = 0;
-                        NSSModel.DpiConverter.GetDpiFactor(this, out screenFactorX, out screenFactorY);
+                        NSSModel.DpiConverter.GetDpiFactor(this, ref screenFactorX, ref screenFactorY);
                         if (screenFactorX != 0 && screenFactorY != 0)
                         {
                             border.Width = borderViewInform.Rect.width / screenFactorX;
@@ -581,7 +581,7 @@ namespace DraveRia
 
             // An empty parameter set queries the view's HID attributes. If HIDControl3 is absent,
             // the flag keeps its previous value, which CloseBackchannel resets to false.
-            m_CurrentHIDAttribute.ExecOperation(params_Send, out results);
+            m_CurrentHIDAttribute.ExecOperation(params_Send, ref results);
 
             if (results.ContainsKey("HIDControl3"))
             {
@@ -706,7 +706,7 @@ namespace DraveRia
 
                         // The same empty query as OpenBackchannelWhenReady, which reads the
                         // capability flags.
-                        attribute.ExecOperation(dicPara, out dicRet);
+                        attribute.ExecOperation(dicPara, ref dicRet);
                         bool cfg_Enable = false;
                         if (dicRet.ContainsKey("HIDControl3"))
                         {

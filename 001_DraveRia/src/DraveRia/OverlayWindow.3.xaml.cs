@@ -1,5 +1,4 @@
 using NSSModel;
-using Codekoenig.WPF.Blur;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using PeerMedia;
@@ -18,6 +17,7 @@ using System.Windows.Media.Animation;
 using System.Management;
 using System.IO.Pipes;
 using TalviVel;
+using static TalviVel.User32Api;
 using System.Security.AccessControl;
 using System.Security.Principal;
 
@@ -817,16 +817,16 @@ namespace DraveRia
 
             // Only the transparent bit is changed. All other extended styles are read first and
             // written back unchanged.
-            int exStyle = (int)User32Api.GetWindowLong(hWnd, (int)GetWindowLongIndex.GWL_EXSTYLE);
+            int exStyle = (int)User32Api.GetWindowLong(hWnd, (int)GetWindowLongFields.GWL_EXSTYLE);
             if (bIgnore)
             {
                 exStyle |= (int)ExtendedWindowStyles.WS_EX_TRANSPARENT;
-                User32Api.SetWindowLong(hWnd, (int)GetWindowLongIndex.GWL_EXSTYLE, (IntPtr)exStyle);
+                User32Api.SetWindowLong(hWnd, (int)GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
             }
             else
             {
                 exStyle &= ~((int)ExtendedWindowStyles.WS_EX_TRANSPARENT);
-                User32Api.SetWindowLong(hWnd, (int)GetWindowLongIndex.GWL_EXSTYLE, (IntPtr)exStyle);
+                User32Api.SetWindowLong(hWnd, (int)GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
             }
         }
         #endregion

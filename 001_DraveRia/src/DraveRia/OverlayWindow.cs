@@ -16,14 +16,10 @@ namespace DraveRia
 {
     #region usings for host service and GUI
     using System.Security.Principal;
-    using INIFileInterop;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using NSSModel;
-    using NSSModel.ConferenceControls.Presentations;
-    using NSSModel.ScreenShareSource;
     using PeerMedia;
-    using CamCtrl;
     using System.Windows.Media.Effects;
     #endregion
 
@@ -504,8 +500,7 @@ namespace DraveRia
                 brLefHotZone.MouseEnter += new System.Windows.Input.MouseEventHandler(this.brLefHotZone_MouseEnter);
                 brRightHotZone.MouseEnter += new System.Windows.Input.MouseEventHandler(this.brRightHotZone_MouseEnter);
                 AttendeeList.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.AttendeeList_SelectionChanged);
-                AttendeeList.MouseLeftButtonDown += new MouseButtonEventHandler(this.AttendeeList_MouseLeftButtonDown);
-                AttendeeList.MouseLeftButtonUp += new MouseButtonEventHandler(this.AttendeeList_MouseLeftButtonUp);
+                AttendeeList.MouseDoubleClick += new MouseButtonEventHandler(this.AttendeeList_MouseDoubleClick);
                 AddJoinersToAttendeeList();
                 // if the conference mode change from basic to moderator, display conference mode icon first
                 UpdateActionShortCutImg();
@@ -528,8 +523,7 @@ namespace DraveRia
                 brLefHotZone.MouseEnter += new System.Windows.Input.MouseEventHandler(this.brLefHotZone_MouseEnter);
                 brRightHotZone.MouseEnter += new System.Windows.Input.MouseEventHandler(this.brRightHotZone_MouseEnter);
                 AttendeeList.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(this.AttendeeList_SelectionChanged);
-                AttendeeList.MouseLeftButtonDown += new MouseButtonEventHandler(this.AttendeeList_MouseLeftButtonDown);
-                AttendeeList.MouseLeftButtonUp += new MouseButtonEventHandler(this.AttendeeList_MouseLeftButtonUp);
+                AttendeeList.MouseDoubleClick += new MouseButtonEventHandler(this.AttendeeList_MouseDoubleClick);
                 AddJoinersToAttendeeList();
                 UpdateActionShortCutImg();
                 if (InitWindow.m_StandbyWin != null)
@@ -549,8 +543,7 @@ namespace DraveRia
                 brLefHotZone.MouseEnter -= new System.Windows.Input.MouseEventHandler(this.brLefHotZone_MouseEnter);
                 brRightHotZone.MouseEnter -= new System.Windows.Input.MouseEventHandler(this.brRightHotZone_MouseEnter);
                 AttendeeList.SelectionChanged -= new System.Windows.Controls.SelectionChangedEventHandler(this.AttendeeList_SelectionChanged);
-                AttendeeList.MouseLeftButtonDown -= new MouseButtonEventHandler(this.AttendeeList_MouseLeftButtonDown);
-                AttendeeList.MouseLeftButtonUp -= new MouseButtonEventHandler(this.AttendeeList_MouseLeftButtonUp);
+                AttendeeList.MouseDoubleClick -= new MouseButtonEventHandler(this.AttendeeList_MouseDoubleClick);
                 CleanAttendeeList();
                 AttendeeList.Visibility = Visibility.Collapsed;
 

@@ -252,7 +252,7 @@ namespace DraveRia
             Window standbyWindow = Application.Current.Windows.OfType<Window>().SingleOrDefault(w => w.Name == "Standby");
             Window informWindow = Application.Current.Windows.OfType<Window>().SingleOrDefault(w => w.Name == "InformWall");
 
-            IntPtr hwndProjection = OverlayWindow.FindWindow(null, "ProjectionWindow");
+            IntPtr hwndProjection = NSSService.FindWindow(null, "ProjectionWindow");
 
             WindowState = WindowState.Minimized;
             Hide();
@@ -260,7 +260,7 @@ namespace DraveRia
             // active.
             if (hwndProjection != IntPtr.Zero && !NSSService.GetProjectionState())
             {
-                ShowWindow((Int32)hwndProjection, 0);
+                NSSService.ShowWindow((Int32)hwndProjection, 0);
             }
             if (standbyWindow != null)
             {

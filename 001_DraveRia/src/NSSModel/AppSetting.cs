@@ -73,6 +73,10 @@ namespace NSSModel
         /// Public fields like this one bypass all change notification.
         /// </summary>
         public bool m_bDisableAero;
+        /// <summary>
+        /// Debug mode, switched on and off with Ctrl+Alt+D in the startup window.
+        /// </summary>
+        public bool m_bDebug = false;
         public int m_iFPSConstraint = 35;
         public int m_iHWEncIdx;
         public bool m_bEnableHWEncoder;
@@ -130,6 +134,10 @@ namespace NSSModel
         public bool m_SoftAP_isenable = false;
         public string m_SoftAP_SSID = "";
         public string m_SoftAP_PWD = "";
+        /// <summary>
+        /// The radio band shown in the About window.
+        /// </summary>
+        public string m_RadioBand = "";
         private bool m_AllowRTSP = false;
         private bool m_AllowTxPairing = false;
         public string m_FontFamily;

@@ -10,6 +10,17 @@ namespace DraveRia {
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
         public void InitializeComponent() {
             this.StartupUri = new System.Uri("InitWindow.xaml", System.UriKind.Relative);
+            // The windows take this style with FindResource("GlobalFontStyle") and set it as their
+            // own Style, so it must exist before the first window is created.
+            this.Resources.Add("GlobalFontStyle", new Style(typeof(Window)));
+        }
+
+        public void AddActivatedHandler(EventHandler handler) {
+            this.Activated += handler;
+        }
+
+        public void AddDeactivatedHandler(EventHandler handler) {
+            this.Deactivated += handler;
         }
         
         /// <summary>

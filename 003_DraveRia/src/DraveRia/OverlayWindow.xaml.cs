@@ -8,8 +8,9 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using IxroVo;
+using PeerMedia;
 using TalviVel;
+using static TalviVel.User32Api;
 using System.IO;
 
 namespace DraveRia
@@ -79,6 +80,59 @@ namespace DraveRia
        
         // Process.Start 返回的对象
         public System.Diagnostics.Process AnnotatorProcess;
+
+        // Used by the other OverlayWindow parts and declared nowhere else.
+        Border m_ActiveButtonBorder = null;
+        Border m_CurrentFocusBorder = null;
+        NSInformViewInformManaged m_CurrentFocusView = null;
+        OperationManaged m_CurrentHIDOperation = null;
+        OperationManaged m_CurrentHIDAttribute = null;
+        bool m_CurrentHIDControl3_Eable = false;
+        bool m_bBackChannelEnable = false;
+        bool m_bTouchOnActionShortCut = false;
+        MouseEventHandler m_BackChannelMouseMove = null;
+        MouseButtonEventHandler m_BackChannelMouseDown = null;
+        MouseButtonEventHandler m_BackChannelMouseUp = null;
+        KeyEventHandler m_BackChannelKeyDown = null;
+        KeyEventHandler m_BackChannelKeyUp = null;
+        float m_BackChannelxConstant, m_BackChannelyConstant, m_BackChannelTouchXConstant, m_BackChannelTouchYConstant;
+        System.Windows.Threading.DispatcherTimer m_BorderButtonActive_Timer = null;
+        System.Windows.Threading.DispatcherTimer m_BottomHotZone_Timer = null;
+        System.Windows.Threading.DispatcherTimer m_LeftHotZone_Timer = null;
+        NSSModel.NSSHostJoiner m_SpeakingJoiner = null;
+        List<AttendeeInfoForListBox> m_UnvisualAttendeeInfosInListBox = new List<AttendeeInfoForListBox>();
+        NSSModel.FeatureStatusChangedEventHandler m_FeatureStatusChangedHandler = null;
+        // Seconds, as JoinerPreviewer's own default.
+        int m_PreviewRefreshInterval = 3;
+        int HotZoneTime = 3;
+        // Opaque black, as the borders were drawn here before.
+        int Border_ForeColor_A = 255, Border_ForeColor_R = 0, Border_ForeColor_G = 0, Border_ForeColor_B = 0;
+        // The toolbar starts in the idle state that SetWallViews and OnConferenceControlModeChanged return it to.
+        bool imStopAllAction_Enable = false;
+        bool imAnnotatorAction_Enable = true;
+        bool imConferenceAction_Enable = true;
+        bool imEnableUsbBackChannelAction_Enable = false;
+        bool imDocumentShareAction_Enable = false;
+        bool imSetting_Enable = true;
+        bool m_bConferenceMode_Enable = true;
+        bool imConferenceAction_Visible = true, imAnnotatorAction_Visible = true, imEnableUsbBackChannelAction_Visible = true, imDocumentShareAction_Visible = true;
+        bool imStopAllAction_Visible = true, imMin_Visible = true, imSetting_Visible = true, imCloseApp_Visible = true;
+        String imConferenceAction_Tip_Basic, imConferenceAction_Tip_Moderator;
+        String imEnableUsbBackChannelAction_Tip_Active, imEnableUsbBackChannelAction_Tip_Inactive;
+        bool showExitConfirmation = true;
+        bool isShowFps = false;
+        float m_fpsReal, m_fpsAvg, m_fpsMax, m_fpsMin;
+        long m_fpsTotal, m_fpsTotalTimeElapsed;
+        bool m_bEnableQuickSync = false;
+        AnnotatorController m_AnnotatorContrl = new AnnotatorController(false, "\\Annotator", "PMAnnotator");
+        SettingWindow settingWindow = null;
+        TabSettingWindow tabSettingWindow = null;
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        static extern bool ShowWindowAsync(IntPtr hWnd, int nCmdShow);
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        static extern bool SetForegroundWindow(IntPtr hWnd);
+
         /// <summary>
         /// Wires every handler in code, not in XAML. The grid-mode handlers for the hot zones and
         /// the list are attached later, in OnConferenceControlModeChanged.
@@ -137,6 +191,8 @@ namespace DraveRia
 
             AttendeeList.MouseEnter += new System.Windows.Input.MouseEventHandler(AttendeeList_MouseEnter);
             AttendeeList.MouseLeave += new System.Windows.Input.MouseEventHandler(AttendeeList_MouseLeave);
+            AttendeeList.ItemContainerGenerator.StatusChanged += new EventHandler(OnAttendeeListBoxGeneratorStatusChanged);
+            brBottomHotZone.MouseEnter += new System.Windows.Input.MouseEventHandler(brBottomHotZone_MouseEnter);
 
             // Service events can fire as soon as these subscriptions exist, so the list and the
             // controls must already be built by this point.
@@ -244,1042 +300,75 @@ namespace DraveRia
 
         }
 
-        private void brLefHotZone_MouseEnter(object sender, MouseEventArgs e)
-        {
-            if (AttendeeList.IsVisible)
-                return;
-
-            AttendeeList.Visibility = Visibility.Visible;
-        }
-
-        private void brRightHotZone_MouseEnter(object sender, MouseEventArgs e)
-        {
-            if (AttendeeList.IsVisible)
-                return;
-
-            AttendeeList.Visibility = Visibility.Visible;
-        }
-
         /// <summary>
-        /// Matches on JoinerName, which OnJoinersEntered fills with JoinerID. Only the first match
-        /// is removed, and an unknown ID does nothing.
+        /// Like the information wall: with true the overlay is shown; with false it is only
+        /// created (shown minimized and inactive, then hidden) so it can be shown later.
         /// </summary>
-        private void OnJoinerLeaving(object Sender, String JoinerID)
+        public void Load(bool bShow)
         {
-            AttendeeInfoForListBox foundBox = null;
-
-            bool bFound = false;
-            foreach (Object item in AttendeeList.Items)
+            if (bShow)
             {
-                foundBox = (AttendeeInfoForListBox)item;
-                if (foundBox.JoinerName == JoinerID)
-                {
-                    bFound = true;
-                    break;
-                }
-            }
-
-            if (bFound == false)
-                return;
-
-            // Stops the preview before the item leaves the list, so no preview keeps drawing into
-            // a canvas whose container is about to go.
-            if (foundBox.JoinerPreviewer != null)
-            {
-                foundBox.JoinerPreviewer.StopPreview();
-                foundBox.JoinerPreviewer = null;
-            }
-
-            foundBox.Joiner = null;
-
-            AttendeeList.Items.Remove(foundBox);
-        }
-
-        /// <summary>
-        /// Only grid mode adds attendees. Joiners who enter in other modes never show up in the
-        /// list.
-        /// </summary>
-        private void OnJoinersEntered(Object Sender, NSSModel.NSSHostJoiner info)
-        {
-            if( m_Service.ConferenceControlMode == NSSModel.NSSConferenceControlMode.MODE_GRID_CONTROL )
-            {
-                AttendeeInfoForListBox joinerInfo = new AttendeeInfoForListBox();
-                joinerInfo.JoinerName = info.JoinerID;
-                joinerInfo.Joiner = info;
-
-                AttendeeList.Items.Add(joinerInfo);
-
-                // The new item's container may not exist yet. If the containers are generated, the
-                // layout is forced and the previewer starts on a later dispatcher pass. Otherwise
-                // it starts once the generator reports ContainersGenerated.
-                if (AttendeeList.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
-                {
-                    // Forces container creation for the new item, so FindCanvasFromAttendeeList
-                    // can find its canvas.
-                    AttendeeList.UpdateLayout();
-
-                    this.Dispatcher.BeginInvoke(new Action(() =>
-                    {
-                        ImageCanvas cv = FindCanvasFromAttendeeList(joinerInfo);
-                        // A null canvas means the item is not realised, for example when it has
-                        // been virtualised out of view. AttendeeListScrollChanged starts its
-                        // preview later.
-                        if (cv == null)
-                            return;
-
-                        JoinerPreviewer NewPreviewer = new JoinerPreviewer(info.JoinerID, m_Service.GetPMSystem().m_PMPlayer, info.JoinerPBC);
-                        Boolean bOK = NewPreviewer.Init();
-
-                        // On failure the item keeps a null previewer, and a later scroll pass
-                        // retries.
-                        if (bOK == false)
-                        {
-                            NewPreviewer = null;
-                            NSSModel.PMSystem.OutputDebugMessage("Create joiner previewer failed");
-                            return;
-                        }
-
-                        joinerInfo.JoinerPreviewer = NewPreviewer;
-
-                        NewPreviewer.StartPreview(cv);
-                    
-                    }));
-                }
-                else
-                {
-                    // The handler detaches itself the first time containers are generated, so it
-                    // runs at most once per joiner. Until then it stays attached.
-                    EventHandler eh = null;
-                    eh = (param0, param1) =>
-                    {
-                        if (AttendeeList.ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
-                        {
-                            AttendeeList.ItemContainerGenerator.StatusChanged -= eh;
-
-                            ImageCanvas cv = FindCanvasFromAttendeeList(joinerInfo);
-                            if (cv == null)
-                                return;
-
-                            JoinerPreviewer NewPreviewer = new JoinerPreviewer(info.JoinerID, m_Service.GetPMSystem().m_PMPlayer, info.JoinerPBC);
-                            Boolean bOK = NewPreviewer.Init();
-
-                            if (bOK == false)
-                            {
-                                NewPreviewer = null;
-                                NSSModel.PMSystem.OutputDebugMessage("Create joiner previewer failed");
-                                return;
-                            }
-
-                            joinerInfo.JoinerPreviewer = NewPreviewer;
-
-                            NewPreviewer.StartPreview(cv);
-                        }
-                    };
-                    AttendeeList.ItemContainerGenerator.StatusChanged += eh;
-                }
-            }
-
-        }
-
-        /// <summary>
-        /// Depth-first search that returns the first descendant of type childItem. It returns null
-        /// when there is none.
-        /// </summary>
-        private childItem FindVisualChild<childItem>(DependencyObject obj)
-            where childItem : DependencyObject
-        {
-            for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(obj); i++)
-            {
-                DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(obj, i);
-                if (child != null && child is childItem)
-                    return (childItem)child;
-                else
-                {
-                    childItem childOfchild = FindVisualChild<childItem>(child);
-                    if (childOfchild != null)
-                        return childOfchild;
-                }
-            }
-            return null;
-        }
-
-        /// <summary>
-        /// Returns null when the item has no realised container, which is how callers tell visible
-        /// items from virtualised ones.
-        /// </summary>
-        private ImageCanvas FindCanvasFromAttendeeList( AttendeeInfoForListBox item )
-        {
-            ListBoxItem lb = AttendeeList.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
-            if (lb == null)
-                return null;
-
-            ContentPresenter cp = FindVisualChild<ContentPresenter>(lb);
-            if (cp == null)
-                return null;
-
-            DataTemplate dt = cp.ContentTemplate;
-
-            // The canvas is named inside the DataTemplate, so FindName is called with the template
-            // and its presenter, not through the window's name scope.
-            ImageCanvas cv = (ImageCanvas)dt.FindName("cvPreview", cp);
-
-            return cv;
-        }
-
-       
-        /// <summary>
-        /// Starts previews for items with a realised canvas and stops running previews for items
-        /// without one. This keeps decoding limited to what can be seen.
-        /// </summary>
-        private void AttendeeListScrollChanged(object sender, System.Windows.Controls.ScrollChangedEventArgs e)
-        {
-            List<AttendeeInfoForListBox> NewVisualAttendee = new List<AttendeeInfoForListBox>(); 
-
-            foreach (AttendeeInfoForListBox attendeeBox in AttendeeList.Items)
-            {
-                ImageCanvas cv = FindCanvasFromAttendeeList(attendeeBox);
-
-                if (cv != null)
-                {
-                    //1. new a previewer, and record in item.
-                    if (attendeeBox.JoinerPreviewer == null)
-                    {
-                        JoinerPreviewer NewPreviewer = new JoinerPreviewer(attendeeBox.Joiner.JoinerID, m_Service.GetPMSystem().m_PMPlayer, attendeeBox.Joiner.JoinerPBC);
-                        Boolean bOK = NewPreviewer.Init();
-
-                        if (bOK == false)
-                        {
-                            NewPreviewer = null;
-                            NSSModel.PMSystem.OutputDebugMessage("Create joiner previewer failed");
-                            // Returns at once, so items after this one are neither started nor
-                            // stopped, and m_CurrentVisualAttendee keeps its old value until the
-                            // next scroll.
-                            return;
-                        }
-
-                        attendeeBox.JoinerPreviewer = NewPreviewer;
-
-                        NewPreviewer.StartPreview(cv);
-                    }
-                    else if (attendeeBox.JoinerPreviewer.isPreviewRunning() == false)
-                    {
-                        attendeeBox.JoinerPreviewer.StartPreview(cv);
-                    }
-
-                    //2. add to temp list.
-                    NewVisualAttendee.Add(attendeeBox);
-                }
-                else
-                {
-                    if (attendeeBox.JoinerPreviewer != null && attendeeBox.JoinerPreviewer.isPreviewRunning())
-                        attendeeBox.JoinerPreviewer.StopPreview();
-                }
-
-                // Runs inside the loop but only acts the first time through, because the field is
-                // set to null there.
-                if (m_CurrentVisualAttendee != null)
-                {
-                    m_CurrentVisualAttendee.Clear();
-                    m_CurrentVisualAttendee = null;
-                }                
-            }
-               
-            m_CurrentVisualAttendee = NewVisualAttendee;
-        }
-
-        /// <summary>
-        /// Parent must derive from visual.
-        /// </summary>
-        /// <typeparam name="T"></typeparam>
-        /// <param name="parent"></param>
-        /// <returns></returns>
-        public static List<T> GetVisualChildCollection<T>(object parent) where T : System.Windows.Media.Visual
-        {
-            List<T> visualCollection = new List<T>();
-
-            GetVisualChildCollection(parent as DependencyObject, visualCollection);
-
-            return visualCollection;
-        }
-
-        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : System.Windows.Media.Visual
-        {
-            int count = System.Windows.Media.VisualTreeHelper.GetChildrenCount(parent);
-            for (int i = 0; i < count; i++)
-            {
-                DependencyObject child = System.Windows.Media.VisualTreeHelper.GetChild(parent, i);
-                if (child is T)
-                {
-                    visualCollection.Add(child as T);
-                }
-                else if (child != null)
-                {
-                    GetVisualChildCollection(child, visualCollection);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Handlers are added in grid mode and removed in free or auto mode. Entering grid mode
-        /// twice in a row would attach them twice, because += does not deduplicate.
-        /// </summary>
-        void OnConferenceControlModeChanged(Object Sender, int oldValue, int newValue)
-        {
-            if (newValue == NSSModel.NSSConferenceControlMode.MODE_GRID_CONTROL)
-            {
-                brLefHotZone.MouseEnter += new System.Windows.Input.MouseEventHandler(brLefHotZone_MouseEnter);
-                brRightHotZone.MouseEnter += new System.Windows.Input.MouseEventHandler(brRightHotZone_MouseEnter);
-                AttendeeList.SelectionChanged += new System.Windows.Controls.SelectionChangedEventHandler(AttendeeList_SelectionChanged);
-                AttendeeList.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(AttendeeList_MouseDoubleClick);
-                return;
-            }
-            else if ( (newValue == NSSModel.NSSConferenceControlMode.MODE_FREE_CONTROL) ||(newValue == NSSModel.NSSConferenceControlMode.MODE_AUTO_CONTROL))
-            {
-                
-                // Removing with a new delegate works because delegate equality compares the target
-                // and the method.
-                brLefHotZone.MouseEnter -= new System.Windows.Input.MouseEventHandler(brLefHotZone_MouseEnter);
-                brRightHotZone.MouseEnter -= new System.Windows.Input.MouseEventHandler(brRightHotZone_MouseEnter);
-                AttendeeList.SelectionChanged -= new System.Windows.Controls.SelectionChangedEventHandler(AttendeeList_SelectionChanged);
-                AttendeeList.MouseDoubleClick -= new System.Windows.Input.MouseButtonEventHandler(AttendeeList_MouseDoubleClick);
-                // Hides the list when leaving grid mode. Its items and previewers stay as they
-                // are.
-                AttendeeList.Visibility = Visibility.Collapsed;
-                return;
-            }
-        }
-
-        private void imActionMenu_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-        }
-
-        private void imActionMenu_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-        }
-
-        /// <summary>
-        /// A press may start either a drag or a click. Mouse up tells them apart by comparing
-        /// positions.
-        /// </summary>
-        private void imActionMenu_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            m_bDragActionMenuStart = true;
-
-            m_pointInActionGroup = Mouse.GetPosition(brActionGroup);
-
-            m_StartPointInOverlayWindow = Mouse.GetPosition(this);
-
-            m_bActionMenuSingleClicking = true;
-        }
-
-        private void imActionMenu_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            // Ignores a release that had no press on the icon, such as a drag that started
-            // elsewhere.
-            if (m_bActionMenuSingleClicking == false)
-                return;
-
-            m_bDragActionMenuStart = false;
-            m_bActionMenuSingleClicking = false;
-
-            Point currentPointInOverlayWindow = Mouse.GetPosition(this);
-            // Any movement between press and release, even one unit, makes this a drag, and the
-            // menu keeps its state.
-            if (currentPointInOverlayWindow != m_StartPointInOverlayWindow)
-                return;
-
-            if (m_bActionMenuExpand)
-            {
-                imConferenceAction.Visibility = Visibility.Collapsed;
-                imAnnotatorAction.Visibility = Visibility.Collapsed;
-                imEnableUsbBackChannelAction.Visibility = Visibility.Collapsed;
-                imDocumentShareAction.Visibility = Visibility.Collapsed;
-                imStopAllAction.Visibility = Visibility.Collapsed;
-                imMin.Visibility = Visibility.Collapsed;
-                imSetting.Visibility = Visibility.Collapsed;
-                imCloseApp.Visibility = Visibility.Collapsed;
-
-                m_bActionMenuExpand = false;
+                WindowState = WindowState.Maximized;
+                Show();
             }
             else
             {
-                imConferenceAction.Visibility = Visibility.Visible;
-                imAnnotatorAction.Visibility = Visibility.Visible;
-                imEnableUsbBackChannelAction.Visibility = Visibility.Visible;
-                imDocumentShareAction.Visibility = Visibility.Visible;
-                imStopAllAction.Visibility = Visibility.Visible;
-                imMin.Visibility = Visibility.Visible;
-                imSetting.Visibility = Visibility.Visible;
-                imCloseApp.Visibility = Visibility.Visible;
-
-                m_bActionMenuExpand = true;
+                WindowState = WindowState.Minimized;
+                ShowActivated = false;
+                Show();
+                Hide();
+                ShowActivated = true;
+                WindowState = WindowState.Maximized;
             }
         }
 
         /// <summary>
-        /// Moves the group so the grab offset stays under the cursor. For a cursor at (300,200) and
-        /// a grab at (10,20), the margin becomes Left 290, Top 180.
+        /// The standby window's background follows the conference control mode, as
+        /// OnConferenceControlModeChanged sets it.
         /// </summary>
-        private void StandbyMouseMove(object sender, MouseEventArgs e)
+        public void ResetStandbyWindowNewi3_UI()
         {
-            if (m_bDragActionMenuStart == false)
-                return;
-
-            Point currentPointInOverlayWindow = Mouse.GetPosition(this);
-            Thickness thkActionGroup = brActionGroup.Margin;
-
-            thkActionGroup.Top = currentPointInOverlayWindow.Y - m_pointInActionGroup.Y;
-            thkActionGroup.Left = currentPointInOverlayWindow.X - m_pointInActionGroup.X;
-
-            brActionGroup.Margin = thkActionGroup;
-        }
-
-        private void OverlayWindow_MouseDoubleClick(object sender, MouseButtonEventArgs e)
-        {
-            if (m_bWindowHandleMouseEvent == false)
-                return;
-
-            Point currentPointInOverlayWindow = Mouse.GetPosition(this);
-            Thickness thkActionGroup = brActionGroup.Margin;
-
-            // Centres the menu icon on the cursor. For a cursor at (300,200) and a 48-unit icon at
-            // margin 0, the margin becomes Left 276, Top 176.
-            thkActionGroup.Top = currentPointInOverlayWindow.Y - (imActionMenu.Margin.Top + imActionMenu.Height / 2);
-            thkActionGroup.Left = currentPointInOverlayWindow.X - (imActionMenu.Margin.Left + imActionMenu.Width / 2);
-
-            brActionGroup.Margin = thkActionGroup;
-        }
-
-        private void OverlayWindow_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            if (m_bWindowHandleMouseEvent == false)
-                return;
-
-            // One click collapses the attendee list, and a triple click moves the menu to the
-            // cursor. Double clicks do nothing here.
-            if (e.ClickCount == 1)
+            if (InitWindow.m_StandbyWin != null)
             {
-
-                if (AttendeeList.IsVisible)
-                {
-                    AttendeeList.Visibility = Visibility.Collapsed;
-                }
+                InitWindow.m_StandbyWin.SetBackgroundMode(m_Service.ConferenceControlMode);
             }
-            else if (e.ClickCount == 3)
+            else if (InitWindow.m_StandbyWinNewi3 != null)
             {
-                Point currentPointInOverlayWindow = Mouse.GetPosition(this);
-                Thickness thkActionGroup = brActionGroup.Margin;
-
-                // Same centring as OverlayWindow_MouseDoubleClick: the cursor minus the icon's
-                // offset and half its size.
-                thkActionGroup.Top = currentPointInOverlayWindow.Y - (imActionMenu.Margin.Top + imActionMenu.Height / 2);
-                thkActionGroup.Left = currentPointInOverlayWindow.X - (imActionMenu.Margin.Left + imActionMenu.Width / 2);
-
-                brActionGroup.Margin = thkActionGroup;
-            }
-
-        }
-
-        private void imConferenceAction_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\ConferenceEnable_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imConferenceAction.Source = imgSource;
-        }
-
-        private void imConferenceAction_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\ConferenceEnable.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imConferenceAction.Source = imgSource;
-
-        }
-
-        /// <summary>
-        /// Toggles only between free and grid. In any other mode, clicking does nothing.
-        /// </summary>
-        private void imConferenceAction_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            if (m_Service.ConferenceControlMode == NSSModel.NSSConferenceControlMode.MODE_FREE_CONTROL)
-            {
-                m_Service.SetConferenceControlMode(NSSModel.NSSConferenceControlMode.MODE_GRID_CONTROL);
-            }
-            else if (m_Service.ConferenceControlMode == NSSModel.NSSConferenceControlMode.MODE_GRID_CONTROL)
-            {
-                m_Service.SetConferenceControlMode(NSSModel.NSSConferenceControlMode.MODE_FREE_CONTROL);
-            }
-        }
-
-        private void imAnnotatorAction_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\Annotator_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imAnnotatorAction.Source = imgSource;
-        }
-
-        private void imAnnotatorAction_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\Annotator.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imAnnotatorAction.Source = imgSource;
-        }
-
-        /// <summary>
-        /// Starts the annotator only when no process named PMAnnotator is running and the
-        /// executable exists. Without Functions.ini it returns silently and shows no message.
-        /// </summary>
-        private void imAnnotatorAction_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            // 如果已经存在进程，提示已经启动Annotator，如果文件不存在提示
-            System.Diagnostics.Process[] process = System.Diagnostics.Process.GetProcessesByName("PMAnnotator");
-
-            //判断文件Functions.ini是否存在
-            if (File.Exists(InitWindow.UiFolder + "\\Functions.ini") == false)
-                return;
-
-            GetIniFile gif = new GetIniFile(InitWindow.UiFolder + "\\Functions.ini");
-            // Each string comes from an ini key with a default, looked up through the language
-            // service with a fallback text.
-            string strWarning = GuiService.GetDefaultGuiService().GetLanuageString(gif.GetStrValue("PanelForm", "WARNING", "WARNING"), "PanelForm", "Warning");
-            string strInstalledWarning = GuiService.GetDefaultGuiService().GetLanuageString(gif.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_UNAVAILABLE_WARNING", "ANNOTATOR_UNAVAILABLE_WARNING"), "PanelForm", "Annotator.exe is not available");
-            string strStartedWarning = GuiService.GetDefaultGuiService().GetLanuageString(gif.GetStrValue("PanelForm", "MESSAGEBOX_ANNOTATOR_RUNNING_WARNING", "ANNOTATOR_RUNNING_WARNING"), "PanelForm", "Annotator.exe is running");
-
-            if (process.Length == 0)
-            {
-                System.Diagnostics.ProcessStartInfo p1 = new System.Diagnostics.ProcessStartInfo();
-                // Built from the Windows Forms startup path, unlike the icon paths, which use
-                // AppDomain BaseDirectory.
-                p1.FileName = System.Windows.Forms.Application.StartupPath + "\\Annotator\\PMAnnotator.exe";
-                if (File.Exists(p1.FileName) == true)
-                {
-                   AnnotatorProcess= System.Diagnostics.Process.Start(p1);
-                }
-                else
-                {
-                    System.Windows.MessageBox.Show(strInstalledWarning, strWarning);
-                }
-            }
-            else
-            {
-                System.Windows.MessageBox.Show(strStartedWarning, strWarning);
-            }
-        }
-
-        private void imEnableUsbBackChannelAction_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\BackchannelEnable_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imEnableUsbBackChannelAction.Source = imgSource;
-        }
-
-        private void imEnableUsbBackChannelAction_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\BackchannelEnable.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imEnableUsbBackChannelAction.Source = imgSource;
-        }
-
-        private void imEnableUsbBackChannelAction_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-        }
-
-        private void imCloseApp_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            NSSModel.PMSystem.OutputDebugMessage("Exit");
-            // Kills the process outright, so no shutdown handlers or finally blocks run.
-            System.Diagnostics.Process.GetCurrentProcess().Kill();
-        }
-
-        private void imCloseApp_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-               + "\\UI\\Default\\ActionShortCut\\CloseApp.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imCloseApp.Source = imgSource;
-        }
-
-        private void imCloseApp_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-               + "\\UI\\Default\\ActionShortCut\\CloseApp_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imCloseApp.Source = imgSource;
-        }
-
-        private void imSetting_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\Setting.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imSetting.Source = imgSource;
-        }
-
-        private void imSetting_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\Setting_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imSetting.Source = imgSource;
-        }
-
-        private void imMin_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\MinApp.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imMin.Source = imgSource;
-        }
-
-        private void imMin_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\MinApp_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imMin.Source = imgSource;
-        }
-
-        private void imStopAllAction_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\StopAll.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imStopAllAction.Source = imgSource;
-        }
-
-        private void imStopAllAction_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\StopAll_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imStopAllAction.Source = imgSource;
-        }
-
-        private void imDocumentShareAction_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\DocumentShare.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imDocumentShareAction.Source = imgSource;
-        }
-
-        private void imDocumentShareAction_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-                + "\\UI\\Default\\ActionShortCut\\DocumentShare_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imDocumentShareAction.Source = imgSource;
-        }
-
-        /// <summary>
-        /// Rebuilds the borders for a new layout. Borders are reused by view ID, disabled views
-        /// lose theirs, and borders with IDs missing from the new list are removed. Any shown close
-        /// image is reset first.
-        /// </summary>
-        public void SetWallViews(List<NSInformViewInformManaged> ViewInformList)
-        {
-            ///1. remove ui info for the old layout.
-            m_BorderClose = null;
-            m_bShowCloseBtn = false;
-            imClose.Visibility = Visibility.Collapsed;
-
-            //2. create ui for new layout.
-            if (ViewInformList.Count == 0)
-            {
-                foreach (KeyValuePair<Border, NSInformViewInformManaged> pair in m_dicViewBorders)
-                {
-                    Border border = pair.Key;
-                    border.Visibility = Visibility.Collapsed;
-                    gdWinContainer.Children.Remove(border);
-                }
-
-                m_dicViewBorders.Clear();
-
-                return;
-            }
-
-            Dictionary<Border, NSInformViewInformManaged> dicNewViewBorders = new Dictionary<Border, NSInformViewInformManaged>();
-
-            for (int i = 0; i < ViewInformList.Count; i++)
-            {
-                NSInformViewInformManaged viewInformOfNewLayout = ViewInformList[i];
-                // Takes the matching entry out of m_dicViewBorders, so whatever is left after the
-                // loop belongs to views that are no longer in the layout.
-                KeyValuePair<Border, NSInformViewInformManaged> pair = PopInformViewInfromFrom(m_dicViewBorders, viewInformOfNewLayout.ID);
-                Border border = null;
-                NSInformViewInformManaged viewInformRecord = null;
-
-                border = pair.Key;
-                viewInformRecord = pair.Value;
-
-                // A disabled view gets no border. The border that was popped is detached and
-                // removed, and it is not carried over.
-                if (viewInformOfNewLayout.isEnable == false)
-                {
-                    if ( border != null)
-                    {
-                        border.Visibility = System.Windows.Visibility.Collapsed;
-                        border.MouseEnter -= new MouseEventHandler(Border_MouseEnter);
-                        border.MouseLeave -= new MouseEventHandler(Border_MouseLeave);
-                        border.MouseLeftButtonDown -= new MouseButtonEventHandler(Border_MouseLeftButtonDown);
-                        gdWinContainer.Children.Remove(border);
-                    }
-
-                    continue;
-                }
-
-                //1. border
-                if (border == null)
-                {
-                    border = new Border();
-                    gdWinContainer.Children.Add(border);
-                    border.BorderBrush = Brushes.Black;
-                    border.Background = Brushes.Transparent;
-                    border.Visibility = Visibility.Collapsed;
-                    border.MouseEnter += new MouseEventHandler(Border_MouseEnter);
-                    border.MouseLeave += new MouseEventHandler(Border_MouseLeave);
-                    border.MouseLeftButtonDown += new MouseButtonEventHandler(Border_MouseLeftButtonDown);
-                }
-
-                //2. viewInformRecord
-                if (viewInformRecord == null)
-                {
-                    // A new view stores the caller's object itself, so later changes to either one
-                    // are seen by both.
-                    viewInformRecord = viewInformOfNewLayout;
-                }
-                else
-                {
-                    viewInformRecord.Format = viewInformOfNewLayout.Format;
-                    viewInformRecord.isOccuppied = viewInformOfNewLayout.isOccuppied;
-                    viewInformRecord.Rect.x = viewInformOfNewLayout.Rect.x;
-                    viewInformRecord.Rect.y = viewInformOfNewLayout.Rect.y;
-                    viewInformRecord.Rect.width = viewInformOfNewLayout.Rect.width;
-                    viewInformRecord.Rect.height = viewInformOfNewLayout.Rect.height;
-                }
-
-                NSRectManaged RectInScreen = viewInformOfNewLayout.Rect;
-
-                border.Width = RectInScreen.width;
-                border.Height = RectInScreen.height;
-                border.VerticalAlignment = VerticalAlignment.Top;
-                border.HorizontalAlignment = HorizontalAlignment.Left;
-                // Screen coordinates are converted to grid coordinates, so borders line up with
-                // the screen under any window offset or DPI scaling.
-                Point pt = gdWinContainer.PointFromScreen(new Point(RectInScreen.x, RectInScreen.y));
-                border.Margin = new Thickness(pt.X, pt.Y, 0, 0);
-
-                border.BorderThickness = new Thickness(0);
-                border.Visibility = Visibility.Visible;
-                border.Background = Brushes.Transparent;
-
-                dicNewViewBorders[border] = viewInformRecord;
-            }
-
-            // Whatever is left in the old map had no matching ID in the new layout.
-            foreach (KeyValuePair<Border, NSInformViewInformManaged> pair in m_dicViewBorders)
-            {
-                Border border = pair.Key;
-                border.Visibility = Visibility.Collapsed;
-                gdWinContainer.Children.Remove(border);
-            }
-            m_dicViewBorders.Clear();
-            foreach (KeyValuePair<Border, NSInformViewInformManaged> pair in dicNewViewBorders)
-            {
-                m_dicViewBorders[pair.Key] = pair.Value;
+                InitWindow.m_StandbyWinNewi3.SetBackgroundMode(m_Service.ConferenceControlMode);
             }
         }
 
         /// <summary>
-        /// Removes and returns the first entry with this ID, or a pair of nulls when there is none.
-        /// It reads m_dicViewBorders and ignores its parameter. Returning straight after Remove
-        /// keeps the enumerator from being advanced after the change.
+        /// Redraws the toolbar after its *_Enable flags change: each action shows its idle icon and
+        /// a disabled one is dimmed; a disabled back channel shows its gray icon.
         /// </summary>
-        private KeyValuePair<Border, NSInformViewInformManaged> PopInformViewInfromFrom(Dictionary<Border, NSInformViewInformManaged> dicViewBorders, uint ID)
+        private void UpdateActionShortCutImg()
         {
-            KeyValuePair<Border, NSInformViewInformManaged> returnValue;
+            imConferenceAction.Opacity = imConferenceAction_Enable ? 1.0 : 0.5;
+            imAnnotatorAction.Opacity = imAnnotatorAction_Enable ? 1.0 : 0.5;
+            imDocumentShareAction.Opacity = imDocumentShareAction_Enable ? 1.0 : 0.5;
+            imStopAllAction.Opacity = imStopAllAction_Enable ? 1.0 : 0.5;
+            imSetting.Opacity = imSetting_Enable ? 1.0 : 0.5;
 
-            foreach (KeyValuePair<Border, NSInformViewInformManaged> pair in m_dicViewBorders)
-            {
-                if (pair.Value.ID == ID)
-                {
-                    m_dicViewBorders.Remove(pair.Key);
-                    returnValue = pair;
-                    return returnValue;
-                }
-            }
-
-            return new KeyValuePair<Border, NSInformViewInformManaged>(null, null);
+            String backChannelIcon = "BackchannelEnable_gray.png";
+            if (imEnableUsbBackChannelAction_Enable)
+                backChannelIcon = m_bBackChannelEnable ? "BackchannelDisable.png" : "BackchannelEnable.png";
+            imEnableUsbBackChannelAction.Source = new BitmapImage(new Uri(InitWindow.UiFolder + "ActionShortCut\\" + backChannelIcon, UriKind.Absolute));
         }
 
         /// <summary>
-        /// Updates and shows the view's border, or creates one when the ID is unknown. On a border
-        /// that already exists, the handlers are added again.
+        /// The play button of every attendee whose item is already realized is shown again when the
+        /// list comes back.
         /// </summary>
-        public void ViewAcquired(NSInformViewInformManaged viewInform)
+        private void updateAttendeeListPlayButton()
         {
-            bool bFound = false;
-            foreach (KeyValuePair<Border, NSInformViewInformManaged> pair in m_dicViewBorders)
+            foreach (object it in AttendeeList.Items)
             {
-                if (pair.Value.ID == viewInform.ID)
+                Image imPlay = FindPlayButtonFromAttendeeList(it as AttendeeInfoForListBox);
+                if (imPlay != null)
                 {
-                    NSInformViewInformManaged viewInformRecord = pair.Value;
-                    viewInformRecord.isOccuppied = viewInform.isOccuppied;
-                    viewInformRecord.Rect.x = viewInform.Rect.x;
-                    viewInformRecord.Rect.y = viewInform.Rect.y;
-                    viewInformRecord.Rect.width = viewInform.Rect.width;
-                    viewInformRecord.Rect.height = viewInform.Rect.height;
-
-                    Border border = pair.Key;
-                    border.Width = viewInformRecord.Rect.width;
-                    border.Height = viewInformRecord.Rect.height;
-                    Point pt = gdWinContainer.PointFromScreen(new Point(viewInformRecord.Rect.x, viewInformRecord.Rect.y));
-                    border.Margin = new Thickness(pt.X, pt.Y, 0, 0);
-
-                    border.BorderThickness = new Thickness(0);
-                    border.Visibility = Visibility.Visible;
-                    border.Background = Brushes.Transparent;
-                    // Handlers are added on each acquisition and removed in ViewRelease. Acquiring
-                    // twice without a release makes each event fire twice.
-                    border.MouseEnter += new MouseEventHandler(Border_MouseEnter);
-                    border.MouseLeave += new MouseEventHandler(Border_MouseLeave);
-                    border.MouseLeftButtonDown += new MouseButtonEventHandler(Border_MouseLeftButtonDown);
-
-                    bFound = true;
-                    break;
+                    imPlay.Visibility = Visibility.Visible;
                 }
-            }
-
-            if (bFound == false)
-            {
-                Border border = null;
-                NSInformViewInformManaged viewInformRecord = null;
-                border = new Border();
-                gdWinContainer.Children.Add(border);
-                border.BorderBrush = Brushes.Black;
-                border.Background = Brushes.Transparent;
-                border.Visibility = Visibility.Collapsed;
-                viewInformRecord = viewInform;
-
-
-                NSRectManaged RectInScreen = viewInform.Rect;
-
-                border.Width = RectInScreen.width;
-                border.Height = RectInScreen.height;
-                border.VerticalAlignment = VerticalAlignment.Top;
-                border.HorizontalAlignment = HorizontalAlignment.Left;
-                Point pt = gdWinContainer.PointFromScreen(new Point(RectInScreen.x, RectInScreen.y));
-                border.Margin = new Thickness(pt.X, pt.Y, 0, 0);
-
-                border.Visibility = Visibility.Visible;
-                border.Background = Brushes.Transparent;
-                border.MouseEnter += new MouseEventHandler(Border_MouseEnter);
-                border.MouseLeave += new MouseEventHandler(Border_MouseLeave);
-                border.MouseLeftButtonDown += new MouseButtonEventHandler(Border_MouseLeftButtonDown);
-
-                m_dicViewBorders[border] = viewInformRecord;
-
-            }
-        }
-
-
-        /// <summary>
-        /// Hides the border and detaches its handlers but keeps it in the map, so ViewAcquired can
-        /// reuse it.
-        /// </summary>
-        public void ViewRelease(NSInformViewInformManaged viewInform)
-        {
-            foreach (KeyValuePair<Border, NSInformViewInformManaged> pair in m_dicViewBorders)
-            {
-                if (pair.Value.ID == viewInform.ID)
-                {
-                    NSInformViewInformManaged viewInformRecord = pair.Value;
-                    viewInformRecord.isOccuppied = viewInform.isOccuppied;
-
-                    Border border = pair.Key;
-                    border.Visibility = Visibility.Collapsed;
-                    border.MouseEnter -= new MouseEventHandler(Border_MouseEnter);
-                    border.MouseLeave -= new MouseEventHandler(Border_MouseLeave);
-                    border.MouseLeftButtonDown -= new MouseButtonEventHandler(Border_MouseLeftButtonDown);
-                    break;
-                }
-            }
-        }
-
-        /// <summary>
-        /// Moves and resizes the border only. Its visibility and occupancy stay the same.
-        /// </summary>
-        public void ChangeViewAppearance(NSInformViewInformManaged viewInform)
-        {
-            foreach (KeyValuePair<Border, NSInformViewInformManaged> pair in m_dicViewBorders)
-            {
-                if (pair.Value.ID == viewInform.ID)
-                {
-                    NSInformViewInformManaged viewInformRecord = pair.Value;
-                    viewInformRecord.Rect.x = viewInform.Rect.x;
-                    viewInformRecord.Rect.y = viewInform.Rect.y;
-                    viewInformRecord.Rect.width = viewInform.Rect.width;
-                    viewInformRecord.Rect.height = viewInform.Rect.height;
-
-                    Border border = pair.Key;
-                    border.Width = viewInformRecord.Rect.width;
-                    border.Height = viewInformRecord.Rect.height;
-                    Point pt = gdWinContainer.PointFromScreen(new Point(viewInformRecord.Rect.x, viewInformRecord.Rect.y));
-                    border.Margin = new Thickness(pt.X, pt.Y, 0, 0);
-
-                    border.Background = Brushes.Transparent;
-
-                    break;
-                }
-            }
-        }
-
-        /// <summary>
-        /// The hover outline is only a 3-unit black border, since the background stays transparent.
-        /// </summary>
-        private void Border_MouseEnter(object sender, MouseEventArgs e)
-        {
-            Border border = (Border)sender;
-
-            border.BorderThickness = new Thickness(3);
-        }
-
-        private void Border_MouseLeave(object sender, MouseEventArgs e)
-        {
-            Border border = (Border)sender;
-
-            border.BorderThickness = new Thickness(0);
-        }
-
-        private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-
-            // A single click toggles the close image at the view's top-left corner, and a double
-            // click asks for full view of this view.
-            if (e.ClickCount == 1)
-            {
-                Border border = (Border)sender;
-
-                // Clicking another border drops the toggle state, so the close image moves there
-                // and does not hide.
-                if (m_BorderClose != null && m_BorderClose != border)
-                {
-                    m_bShowCloseBtn = false;
-                }
-
-                if (m_bShowCloseBtn)
-                {
-                    m_BorderClose = null;
-                    m_bShowCloseBtn = false;
-                    imClose.Visibility = Visibility.Collapsed;
-                    return;
-                }
-
-                NSInformViewInformManaged viewInformRecord = m_dicViewBorders[border];
-                Point pt = gdWinContainer.PointFromScreen(new Point(viewInformRecord.Rect.x, viewInformRecord.Rect.y));
-                imClose.Margin = new Thickness(pt.X, pt.Y, 0, 0);
-                m_BorderClose = border;
-                m_bShowCloseBtn = true;
-                imClose.Visibility = Visibility.Visible;
-            }
-            else if (e.ClickCount == 2)
-            {
-                Border border = (Border)sender;
-                NSInformViewInformManaged viewInformRecord = m_dicViewBorders[border];
-
-                // Only one view can be in full view at a time.
-                if (m_FullViewInfo != null)
-                {
-                    return;
-                }
-
-                NSInformWallManagerManaged pmInformWallManager = m_Service.m_InformWallManager;
-                int n = pmInformWallManager.EnterFullViewMode(viewInformRecord.ID);
-                // A return of 0 is treated as success. On any other value no state changes.
-                if (n == 0)
-                {
-                    m_FullViewInfo = viewInformRecord;
-                }
-            }
-        }
-
-        private void imClose_MouseEnter(object sender, MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-               + "\\UI\\Default\\ActionShortCut\\CloseApp_O.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imClose.Source = imgSource;
-        }
-
-        private void imClose_MouseLeave(object sender, MouseEventArgs e)
-        {
-            Uri aUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
-               + "\\UI\\Default\\ActionShortCut\\CloseApp.png", UriKind.Absolute);
-            ImageSource imgSource = new BitmapImage(aUri);
-            imClose.Source = imgSource;
-        }
-
-        /// <summary>
-        /// In full view this leaves full view. Otherwise it flips the enable state of the view
-        /// under m_BorderClose, alternating through testViewEnable.
-        /// </summary>
-        private void imClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
-        {
-            NSInformWallManagerManaged pmInformWallManager = m_Service.m_InformWallManager;
-
-            if (m_FullViewInfo != null)
-            {
-                int n = pmInformWallManager.LeaveFullViewMode();
-                if (n == 0)
-                {
-                    m_FullViewInfo = null;
-                }
-
-                // The close image hides even when leaving full view fails, and m_FullViewInfo then
-                // stays set.
-                imClose.Visibility = Visibility.Collapsed;
-                return;
-            }
-            NSInformViewInformManaged viewInformRecord = m_dicViewBorders[m_BorderClose];
-
-            if (testViewEnable)
-            {
-                pmInformWallManager.EnableView(viewInformRecord.ID, false);
-                testViewEnable = false;
-            }
-            else
-            {
-                pmInformWallManager.EnableView(viewInformRecord.ID, true);
-                testViewEnable = true;
-            }
-
-            imClose.Visibility = Visibility.Collapsed;
-        }
-        /// <summary>
-        /// Sets whether mouse events pass through the window.
-        /// 解决点击overlaywindow后充许OverlayWindow及其控件屏蔽底层窗口的鼠标事件,
-        /// 但wpf机制本身是可以再次点击OverlayWindow使它获得焦点。
-        /// </summary>
-        /// <param name="bIgnore"></param>
-        public void IgnoreMouseEvent(bool bIgnore)
-        {
-            var helper = new WindowInteropHelper((Window)(this));
-            int exStyle = (int)TalviVel.User32Api.GetWindowLong(helper.Handle, (int)GetWindowLongFields.GWL_EXSTYLE);
-
-            if (bIgnore)
-            {
-                exStyle |= (int)ExtendedWindowStyles.WS_EX_TRANSPARENT;
-                TalviVel.User32Api.SetWindowLong(helper.Handle, (int)GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
-            }
-            else
-            {
-                exStyle &= ~(int)ExtendedWindowStyles.WS_EX_TRANSPARENT;
-                TalviVel.User32Api.SetWindowLong(helper.Handle, (int)GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
             }
         }
 

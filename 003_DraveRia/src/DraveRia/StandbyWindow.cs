@@ -7,13 +7,23 @@ using System.Windows.Media.Imaging;
 using System.Management;
 using System.Net;
 using System.Net.Sockets;
-using IxroVo;
+using PeerMedia;
 using NSSModel;
 
 namespace DraveRia
 {
 	public partial class StandbyWindow : Window, NSSModel.IStandbyWindow
 	{
+        /// <summary>
+        /// The address and network shown on the standby screen. The overlay's information bar and
+        /// NSSService (AirView address) read them.
+        /// </summary>
+        public static string m_CurrentIPAddress = "";
+        public static string m_CurrentConnectRouter = "";
+
+        private bool m_bSoftAPEnable = AppSetting.GetDefaultSetting().m_SoftAP_isenable;
+        private int m_BackgroundMode = 0;
+
 		public StandbyWindow()
 		{
 			InitializeComponent();
@@ -61,7 +71,10 @@ namespace DraveRia
                 IPAddress myIpAddr = GetIPAddress();
                 // The IP label keeps its XAML content when no usable address is found.
                 if (myIpAddr != null)
-                    imIPAddress.Content = myIpAddr.ToString();
+                {
+                    m_CurrentIPAddress = myIpAddr.ToString();
+                    imIPAddress.Content = m_CurrentIPAddress;
+                }
 
                 // icon
                 fileUri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\Connect_Icon.png", UriKind.Absolute);
@@ -71,10 +84,75 @@ namespace DraveRia
                 fileUri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\AppDownload_Icon.png", UriKind.Absolute);
                 imgSource = new BitmapImage(fileUri);
                 imDownloadIcon.Source = imgSource;
+
+                ShowNetwork();
             }
             catch
             {
             }
+        }
+
+        /// <summary>
+        /// With true the window is shown maximized. With false it is only created: shown minimized
+        /// and inactive, then hidden, so that it can own other windows and be shown later.
+        /// </summary>
+        public void Load(bool bShow)
+        {
+            if (bShow)
+            {
+                WindowState = WindowState.Maximized;
+                Show();
+            }
+            else
+            {
+                WindowState = WindowState.Minimized;
+                ShowActivated = false;
+                Show();
+                Hide();
+                ShowActivated = true;
+                WindowState = WindowState.Maximized;
+            }
+        }
+
+        /// <summary>
+        /// The overlay passes the conference control mode: 0 basic, 1 annotator, 2 moderator. Only
+        /// the one background (Standby_Background.png) is known, so the mode is kept and the
+        /// background stays.
+        /// </summary>
+        public void SetBackgroundMode(int mode)
+        {
+            m_BackgroundMode = mode;
+        }
+
+        /// <summary>
+        /// The settings windows report whether the soft AP is on; the network shown follows.
+        /// </summary>
+        public void set_softap_status(bool bEnable)
+        {
+            m_bSoftAPEnable = bEnable;
+            ShowNetwork();
+        }
+
+        /// <summary>
+        /// Shows the network senders join and this PC's address on it: the soft AP while it is on,
+        /// otherwise the wired network ("LAN") or the Wi-Fi network. With none found the router is
+        /// empty and the address stays as it was.
+        /// </summary>
+        private void ShowNetwork()
+        {
+            NetworkMonitor monitor = NetworkMonitor.GetDefaultNetworkMonitor();
+            if ((m_bSoftAPEnable && monitor.CheckNetworkStatus_SoftAP())
+                || monitor.CheckNetworkStatus_Ethernet() || monitor.CheckNetworkStatus_WiFi())
+            {
+                m_CurrentConnectRouter = monitor.getRouterName();
+                m_CurrentIPAddress = monitor.getLocalIpAddress();
+                imIPAddress.Content = m_CurrentIPAddress;
+            }
+            else
+            {
+                m_CurrentConnectRouter = "";
+            }
+            imConnectRouter.Content = m_CurrentConnectRouter;
         }
 
         /// <summary>
