@@ -190,6 +190,7 @@ namespace DraveRia
             }
 
             m_Setting = AppSetting.GetDefaultSetting();
+            AppSetting.LoadSetting(m_Setting);
 
             Microsoft.Win32.RegistryKey regkey = null;
 
@@ -757,6 +758,7 @@ namespace DraveRia
             m_OverlayWin.IgnoreMouseEvent(false);
 
             m_InformWallWin.SetOverlayWindow(m_OverlayWin);
+            m_InformWallWin.VisibilityChanged += new InformWallWindow.VisibilityChangedHandler(m_InformWallWin_VisibilityChanged);
             // Ownership chain: the overlay is owned by the inform wall, and the inform wall by the
             // standby window, so each owned window stays above its owner.
             m_OverlayWin.Owner = System.Windows.Window.GetWindow(m_InformWallWin);

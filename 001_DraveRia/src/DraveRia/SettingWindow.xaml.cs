@@ -591,7 +591,7 @@ namespace DraveRia
             {
                 m_ConnectingNameSwitch = 0;
             }
-            if (OverwriteComboBox.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("MODE_OVERRIDE_DATA_ON", "SettingWindow", "On"))
+            if (OverwriteComboBox.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("SWITCH_DATA_ON", "SettingWindow", "On"))
             {
                 m_blOver = true;
             }

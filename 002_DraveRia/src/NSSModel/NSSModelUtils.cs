@@ -37,12 +37,13 @@ namespace NSSModel
 
             bool bSignaled = false;
             DispatcherFrame frame = new DispatcherFrame();
-            // The wait runs on the thread pool; ending the frame returns PushFrame on this thread.
+            // The wait runs on the thread pool. Its end is posted to this thread's dispatcher,
+            // which ends the frame there, and PushFrame returns.
             RegisteredWaitHandle waitHandle = ThreadPool.RegisterWaitForSingleObject(WaitEvent,
                 delegate(object state, bool bTimedOut)
                 {
                     bSignaled = !bTimedOut;
-                    frame.Continue = false;
+                    dispatcher.BeginInvoke(DispatcherPriority.Send, new Action(delegate { frame.Continue = false; }));
                 }, null, timeout, true);
 
             Dispatcher.PushFrame(frame);

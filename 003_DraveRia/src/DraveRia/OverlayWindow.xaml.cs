@@ -200,6 +200,16 @@ namespace DraveRia
             m_Service.ConferenceControlModeChanged += new NSSModel.NSSService.ConferenceControlModeChangedEventHandler(OnConferenceControlModeChanged);
             m_Service.JoinersEntered += new NSSModel.NSSService.JoinerEnterEventHandler(OnJoinersEntered);
             m_Service.JoinerLeaving += new NSSModel.NSSService.JoinerLeaveEventHandler(OnJoinerLeaving);
+
+            CommandManagerManaged localcmdMgr = NSSModel.PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
+            localcmdMgr.AddCommandHandler("EnterFullViewMode", this.OnEnterFullViewMode);
+            localcmdMgr.AddCommandHandler("LeaveFullViewMode", this.OnLeaveFullViewMode);
+
+            // FPS and QuickSync hotkeys, bound as Startup binds Ctrl+Alt+D
+            scShowFPSCommand.InputGestures.Add(new KeyGesture(Key.F, ModifierKeys.Control | ModifierKeys.Alt));
+            this.CommandBindings.Add(new CommandBinding(scShowFPSCommand, scShowFPS));
+            scTestQuickSync.InputGestures.Add(new KeyGesture(Key.Q, ModifierKeys.Control | ModifierKeys.Alt));
+            this.CommandBindings.Add(new CommandBinding(scTestQuickSync, scEnableQuickSync));
         }
 
         /// <summary>
@@ -352,7 +362,7 @@ namespace DraveRia
 
             String backChannelIcon = "BackchannelEnable_gray.png";
             if (imEnableUsbBackChannelAction_Enable)
-                backChannelIcon = m_bBackChannelEnable ? "BackchannelDisable.png" : "BackchannelEnable.png";
+                backChannelIcon = m_bBackChannelEnable ? "BackchannelEnable.png" : "BackchannelDisable.png";
             imEnableUsbBackChannelAction.Source = new BitmapImage(new Uri(InitWindow.UiFolder + "ActionShortCut\\" + backChannelIcon, UriKind.Absolute));
         }
 
