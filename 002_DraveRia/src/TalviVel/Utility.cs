@@ -698,6 +698,28 @@ namespace DraveRia
 
         #endregion
 
+        /// <summary>
+        /// With true the window is shown maximized. With false it is only created: shown minimized
+        /// and inactive, then hidden, so that it can own other windows and be shown later.
+        /// </summary>
+        public static void LoadWindow(Window window, bool bShow)
+        {
+            if (bShow)
+            {
+                window.WindowState = WindowState.Maximized;
+                window.Show();
+            }
+            else
+            {
+                window.WindowState = WindowState.Minimized;
+                window.ShowActivated = false;
+                window.Show();
+                window.Hide();
+                window.ShowActivated = true;
+                window.WindowState = WindowState.Maximized;
+            }
+        }
+
         public static void RedrawUi()
         {
             DispatcherFrame frame = new DispatcherFrame();

@@ -2,6 +2,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DraveRia.Tests")]
+
 namespace DraveRia {
     /// <summary>
     /// App.xaml 的互動邏輯

@@ -311,25 +311,12 @@ namespace DraveRia
         }
 
         /// <summary>
-        /// Like the information wall: with true the overlay is shown; with false it is only
-        /// created (shown minimized and inactive, then hidden) so it can be shown later.
+        /// Like the information wall and the standby window: with true the overlay is shown; with
+        /// false it is only created, so it can be shown later.
         /// </summary>
         public void Load(bool bShow)
         {
-            if (bShow)
-            {
-                WindowState = WindowState.Maximized;
-                Show();
-            }
-            else
-            {
-                WindowState = WindowState.Minimized;
-                ShowActivated = false;
-                Show();
-                Hide();
-                ShowActivated = true;
-                WindowState = WindowState.Maximized;
-            }
+            Utility.LoadWindow(this, bShow);
         }
 
         /// <summary>

@@ -98,20 +98,7 @@ namespace DraveRia
         /// </summary>
         public void Load(bool bShow)
         {
-            if (bShow)
-            {
-                WindowState = WindowState.Maximized;
-                Show();
-            }
-            else
-            {
-                WindowState = WindowState.Minimized;
-                ShowActivated = false;
-                Show();
-                Hide();
-                ShowActivated = true;
-                WindowState = WindowState.Maximized;
-            }
+            Utility.LoadWindow(this, bShow);
         }
 
         /// <summary>
