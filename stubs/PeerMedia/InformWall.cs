@@ -55,6 +55,25 @@ namespace PeerMedia
         }
     }
 
+    // A free view of the wall, as GetAvailableView describes it.
+    public class NSInformViewManaged : IDisposable
+    {
+        public readonly uint ID;
+        public int Format;
+        public NSRectManaged Rect;
+
+        internal NSInformViewManaged(uint id, int format, NSRectManaged rect)
+        {
+            ID = id;
+            Format = format;
+            Rect = rect;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
     public class NSInformWallManagerManaged : IDisposable
     {
         private IInformWall m_Wall;
@@ -138,32 +157,49 @@ namespace PeerMedia
             return FindView((uint)((IntPtr)ViewHandle).ToInt64());
         }
 
-        // A new view takes the whole wall rect and the current layout; ViewID -1 asks for any view.
         public void AcquireDisplayView(int ViewID, NSIWReturnHandler Handler)
         {
             Dictionary<string, object> result = new Dictionary<string, object>();
-            if (m_Wall == null || !m_bStarted)
+            object viewHandle = null;
+            if (!AcquireDisplayView(ViewID, ref viewHandle))
             {
                 result["ErrorCode"] = -1;
                 Answer(Handler, result);
                 return;
             }
 
-            NSRectManaged wallRect = m_Wall.GetWallRect();
-            NSRectManaged rect = new NSRectManaged(0, 0, 0, 0);
-            if (wallRect != null)
-                rect = new NSRectManaged(wallRect.x, wallRect.y, wallRect.width, wallRect.height);
+            result["ErrorCode"] = 0;
+            result["ViewHandle"] = viewHandle;
+            Answer(Handler, result);
+        }
 
-            NSInformViewInformManaged view = new NSInformViewInformManaged(++m_LastViewID, m_Layout, rect);
+        // A new view takes the whole wall rect and the current layout; ViewID -1 asks for any view.
+        // The view handle is the view's ID as an IntPtr.
+        public bool AcquireDisplayView(int ViewID, ref object ViewHandle)
+        {
+            if (m_Wall == null || !m_bStarted)
+                return false;
+
+            NSInformViewInformManaged view = new NSInformViewInformManaged(++m_LastViewID, m_Layout, WallRect());
             view.isOccuppied = true;
             m_Views.Add(view);
             if (m_bAutoChangeLayout)
                 m_Wall.LayoutDidChanged(m_Layout);
             m_Wall.ViewAcquired(view);
 
-            result["ErrorCode"] = 0;
-            result["ViewHandle"] = new IntPtr(view.ID);
-            Answer(Handler, result);
+            ViewHandle = new IntPtr(view.ID);
+            return true;
+        }
+
+        // Views are made as they are acquired, so a view is free while the wall is set and
+        // started: the one AcquireDisplayView makes next.
+        public bool GetAvailableView(ref NSInformViewManaged View)
+        {
+            if (m_Wall == null || !m_bStarted)
+                return false;
+
+            View = new NSInformViewManaged(m_LastViewID + 1, m_Layout, WallRect());
+            return true;
         }
 
         public void ReleaseDisplayView(int ViewID, NSIWReturnHandler Handler)
@@ -205,6 +241,12 @@ namespace PeerMedia
             result["ErrorCode"] = 0;
             Answer(Handler, result);
             return true;
+        }
+
+        // The wall layout is the display mode; it is set and answered as ChangeDisplayMode does.
+        public int SetWallLayout(int Layout, NSIWReturnHandler Handler)
+        {
+            return ChangeDisplayMode(Layout, Handler) ? 0 : -1;
         }
 
         public bool ChangeAppearance(int ViewID, Dictionary<string, object> Info)
@@ -254,6 +296,14 @@ namespace PeerMedia
             view.isEnable = bEnable;
             if (m_Wall != null)
                 m_Wall.LayoutDidChanged(m_Layout);
+        }
+
+        private NSRectManaged WallRect()
+        {
+            NSRectManaged wallRect = m_Wall.GetWallRect();
+            if (wallRect == null)
+                return new NSRectManaged(0, 0, 0, 0);
+            return new NSRectManaged(wallRect.x, wallRect.y, wallRect.width, wallRect.height);
         }
 
         private NSInformViewInformManaged FindView(uint ViewID)
