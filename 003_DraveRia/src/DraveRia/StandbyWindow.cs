@@ -22,7 +22,6 @@ namespace DraveRia
         public static string m_CurrentConnectRouter = "";
 
         private bool m_bSoftAPEnable = AppSetting.GetDefaultSetting().m_SoftAP_isenable;
-        private int m_BackgroundMode = 0;
 
 		public StandbyWindow()
 		{
@@ -103,12 +102,10 @@ namespace DraveRia
 
         /// <summary>
         /// The overlay passes the conference control mode: 0 basic, 1 annotator, 2 moderator. Only
-        /// the one background (Standby_Background.png) is known, so the mode is kept and the
-        /// background stays.
+        /// the one background (Standby_Background.png) is known, so every mode keeps it.
         /// </summary>
         public void SetBackgroundMode(int mode)
         {
-            m_BackgroundMode = mode;
         }
 
         /// <summary>
