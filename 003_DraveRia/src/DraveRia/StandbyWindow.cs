@@ -61,6 +61,14 @@ namespace DraveRia
         {
             try
             {
+                GuiService gui = GuiService.GetDefaultGuiService();
+                imIPLabel.Content = gui.GetLanuageString("IP_ADDRESS", "StandbyWindow", "IP Address:");
+                imConnectLabel.Content = gui.GetLanuageString("CONNECTED_NETWORK", "StandbyWindow", "Connected Network:");
+                imLoginCodeLabel.Content = gui.GetLanuageString("LOGIN_CODE", "StandbyWindow", "Login Code:");
+                // The code senders log in with; the area is collapsed while the login code is off.
+                imLoginCode.Content = AppSetting.GetDefaultSetting().m_loginCode;
+                imOtherInfoArea.Visibility = AppSetting.GetDefaultSetting().m_codeSwitch == 0 ? Visibility.Collapsed : Visibility.Visible;
+
                 Uri fileUri = new Uri(AppDomain.CurrentDomain.BaseDirectory + "\\UI\\Default\\Standby_Background.png", UriKind.Absolute);
                 ImageSource imgSource = new BitmapImage(fileUri);
                 imBackground.Source = imgSource;
