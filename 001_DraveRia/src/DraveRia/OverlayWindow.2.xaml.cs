@@ -510,9 +510,8 @@ namespace DraveRia
                 return;
             }
 
-            // This setting blocks opening entirely, even when the call comes from the switch to
-            // full view.
-            if(!AppSetting.GetDefaultSetting().AllowBackchannelWhenMultiView)
+            // This setting blocks opening only while several views show and none is in full view.
+            if(!AppSetting.GetDefaultSetting().AllowBackchannelWhenMultiView && m_dicViewBorders.Count() != 1 && m_FullViewInfo == null)
             {
                 return;
             }

@@ -223,12 +223,12 @@ namespace NSSModel
 
         private void OnJoinersEntered(object Sender, NSSHostJoiner info)
         {
-            // The command goes to the PBC of this object's own JoinerID. The entering joiner
-            // passed as info is not read. Without a PBC for that ID nothing is sent.
+            // The command goes to the PBC of this object's own JoinerID and names the entering
+            // joiner passed as info. Without a PBC for that ID nothing is sent.
             PMPBCManaged pbc = PMConferenceHostManaged.defaultConferenceHost().GetJoinerPBC(JoinerID);
             if (pbc == null)
                 return;
-            pbc.IssueCommand2Peer("AddJoiner", new Dictionary<string, object> {{ "JoinerID", JoinerID }}, null, 0);
+            pbc.IssueCommand2Peer("AddJoiner", new Dictionary<string, object> {{ "JoinerID", info.JoinerID }}, null, 0);
             
             
         }

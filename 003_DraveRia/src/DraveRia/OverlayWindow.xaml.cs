@@ -142,6 +142,7 @@ namespace DraveRia
             InitializeComponent();
             //解决用alt+tab切换时托盘上图标闪烁问题
             this.Loaded += new RoutedEventHandler(OnLoaded);
+            this.Loaded += new RoutedEventHandler(Resize_Control);
 
             // Loads the icons before any hover handler can swap them.
             InitLayout();
@@ -153,6 +154,7 @@ namespace DraveRia
             MouseMove += new MouseEventHandler(StandbyMouseMove);
 
             MouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(OverlayWindow_MouseLeftButtonDown);
+            MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(OverlayWindow_MouseDoubleClick);
 
             imConferenceAction.MouseEnter += new System.Windows.Input.MouseEventHandler(imConferenceAction_MouseEnter);
             imConferenceAction.MouseLeave += new System.Windows.Input.MouseEventHandler(imConferenceAction_MouseLeave);
@@ -232,6 +234,11 @@ namespace DraveRia
         /// </summary>
         public void InitLayout()
         {
+            GuiService gui = GuiService.GetDefaultGuiService();
+            imConferenceAction_Tip_Basic = gui.GetLanuageString("TIP_CONFERENCE_BASIC", "OverlayWindow", "Basic mode");
+            imConferenceAction_Tip_Moderator = gui.GetLanuageString("TIP_CONFERENCE_MODERATOR", "OverlayWindow", "Moderator mode");
+            imEnableUsbBackChannelAction_Tip_Active = gui.GetLanuageString("TIP_BACKCHANNEL_ACTIVE", "OverlayWindow", "Back channel on");
+            imEnableUsbBackChannelAction_Tip_Inactive = gui.GetLanuageString("TIP_BACKCHANNEL_INACTIVE", "OverlayWindow", "Back channel off");
             try
             {
                 Uri myImgUri = new Uri(System.AppDomain.CurrentDomain.BaseDirectory
@@ -337,7 +344,8 @@ namespace DraveRia
 
         /// <summary>
         /// Redraws the toolbar after its *_Enable flags change: each action shows its idle icon and
-        /// a disabled one is dimmed; a disabled back channel shows its gray icon.
+        /// a disabled one is dimmed; the conference icon shows the current mode; a disabled back
+        /// channel shows its gray icon.
         /// </summary>
         private void UpdateActionShortCutImg()
         {
@@ -346,6 +354,11 @@ namespace DraveRia
             imDocumentShareAction.Opacity = imDocumentShareAction_Enable ? 1.0 : 0.5;
             imStopAllAction.Opacity = imStopAllAction_Enable ? 1.0 : 0.5;
             imSetting.Opacity = imSetting_Enable ? 1.0 : 0.5;
+
+            // The conference icon shows the current mode first, as on mouse leave.
+            String conferenceIcon = m_Service.ConferenceControlMode == 0 ? "ConferenceDisable.png" : "ConferenceEnable.png";
+            imConferenceAction.Source = new BitmapImage(new Uri(InitWindow.UiFolder + "ActionShortCut\\" + conferenceIcon, UriKind.Absolute));
+            imConferenceAction.ToolTip = m_Service.ConferenceControlMode == 0 ? imConferenceAction_Tip_Basic : imConferenceAction_Tip_Moderator;
 
             String backChannelIcon = "BackchannelEnable_gray.png";
             if (imEnableUsbBackChannelAction_Enable)
