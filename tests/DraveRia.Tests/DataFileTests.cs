@@ -27,6 +27,16 @@ namespace DraveRia.Tests
             Assert.Equal(1, ini.GetIntValue("Functions", "SerialNumber", 0));
         }
 
+        // DongleControl builds the profile it joins the dongle's Wi-Fi with from this template.
+        [Fact]
+        public void WifiProfileTemplateHoldsThePlaceholdersDongleControlReplaces()
+        {
+            string profile = DraveRia.Properties.Resources.Wifi_Profile;
+
+            foreach (string placeholder in new[] { "{SSID}", "{SSIDHEX}", "{KEY}", "{AUTH}", "{CIPHER}", "{KEYTYPE}" })
+                Assert.Contains(placeholder, profile);
+        }
+
         // The windows start without Position.ini, Info.ini or a language entry on the defaults
         // they pass.
         [Fact]

@@ -15,6 +15,16 @@ namespace DraveRia {
             // The windows take this style with FindResource("GlobalFontStyle") and set it as their
             // own Style, so it must exist before the first window is created.
             this.Resources.Add("GlobalFontStyle", new Style(typeof(Window)));
+            // The styles the windows set on their controls under Position.ini Button_Style=1 and a
+            // .dat layout's ButtonStyle key.
+            this.Resources.Add("NormalButtonStyle", new Style(typeof(Button)));
+            this.Resources.Add("RoundedButtonStyle1", new Style(typeof(Button)));
+            this.Resources.Add("RoundedButtonStyle2", new Style(typeof(Button)));
+            this.Resources.Add("TextBoxTPV", new Style(typeof(TextBox)));
+            this.Resources.Add("TextBoxBRISALIO", new Style(typeof(TextBox)));
+            this.Resources.Add("ComboBoxBRISALIO", new Style(typeof(ComboBox)));
+            this.Resources.Add("CheckBoxBRISALIO", new Style(typeof(CheckBox)));
+            this.Resources.Add("TabItemBRISALIO", new Style(typeof(TabItem)));
         }
 
         public void AddActivatedHandler(EventHandler handler) {
