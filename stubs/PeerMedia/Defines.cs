@@ -5,8 +5,6 @@
 // 1 = desktop, 2 = cam), the feature states the PBC delegate receives (PM.OBJECT_STATUS_* and
 // PbcFeatureSessionState), and a joiner's FeatureStatus (NssFeatureStatus and NSS_MIRRORINGSTATUS).
 // PM and ERROR are used as plain ints, so they are constants; the rest are used through casts.
-// The older files (003, where the engine is named IxroVo) name some of the same values otherwise:
-// those names take the values of their twins here.
 namespace PeerMedia
 {
     public static class PM
@@ -36,13 +34,6 @@ namespace PeerMedia
         ERR_PMPLAYER_CONNECT_FAILED = -3,
     }
 
-    public enum PMFeatureStatus
-    {
-        PM_Feature_Running = PM.OBJECT_STATUS_RUNNING,
-        PM_Feature_Stopped = PM.OBJECT_STATUS_STOPPED,
-        PM_Feature_Suspend = PM.OBJECT_STATUS_SUSPEND,
-    }
-
     public enum PbcFeatureSessionState
     {
         PM_FEATURE_RUNNING = PM.OBJECT_STATUS_RUNNING,
@@ -57,21 +48,6 @@ namespace PeerMedia
         FEATURE_ST_SUSPEND = 2,
     }
 
-    // A joiner's FeatureStatus in 003: stopped is the state a joiner starts and ends in, as connected is.
-    public enum NSSFeatureStatus
-    {
-        NSS_Feature_Stopped = NssFeatureStatus.FEATURE_ST_CONNECTED,
-        NSS_Feature_Running = NssFeatureStatus.FEATURE_ST_RUNNING,
-        NSS_Feature_Suspend = NssFeatureStatus.FEATURE_ST_SUSPEND,
-    }
-
-    public enum NSS_JOINER_FEATURE_STATUS
-    {
-        NS_STOP = NSSFeatureStatus.NSS_Feature_Stopped,
-        NS_PLAYING = NSSFeatureStatus.NSS_Feature_Running,
-        NS_PAUSED = NSSFeatureStatus.NSS_Feature_Suspend,
-    }
-
     public enum NSS_MIRRORINGSTATUS
     {
         MIRRORINGSTATUS_IDLE = NssFeatureStatus.FEATURE_ST_CONNECTED,
@@ -84,13 +60,6 @@ namespace PeerMedia
         FEATURE_NULL = 0,
         FEATURE_DESKTOP = 1,
         FEATURE_CAM = 2,
-    }
-
-    public enum PM_FEATURE_ID
-    {
-        PM_Feature_Idle = FeatureDefinition.FEATURE_NULL,
-        PM_Feature_Desktop = FeatureDefinition.FEATURE_DESKTOP,
-        PM_Feature_Cam = FeatureDefinition.FEATURE_CAM,
     }
 
     public enum ConferenceFeatureID
@@ -124,26 +93,10 @@ namespace PeerMedia
         NSS_HOST_JOINER_OFFER_JOB_STILL_RUNNING = -5,
     }
 
-    // ERR_NSS_JOB_OCCUPIED is answered while an offer job still runs.
-    public enum NSS_ERROR_CODE
-    {
-        NO_ERR = NSS_ERRORCODE.NSS_OK,
-        ERR_NSS_JOINER_NOTEXIST = NSS_ERRORCODE.NSS_HOST_JOINER_NOT_FOUND,
-        ERR_NSS_JOB_OCCUPIED = NSS_ERRORCODE.NSS_HOST_JOINER_OFFER_JOB_STILL_RUNNING,
-    }
-
     public enum NSS_ConferenceControlMode
     {
         NSS_CONFERENCE_CTRLMODE_NORMALMIRROR = 0,
         NSS_CONFERENCE_CTRLMODE_RESTRICTED = 1,
-    }
-
-    // Every mode above DEFAULT_MOD has an admin (003 NSSService compares with >).
-    public enum NSS_CONF_CONTROL_MODE
-    {
-        DEFAULT_MOD = 0,
-        ONDEMAND_MOD = 1,
-        ONDEMAND_MOD_WITH_HOST = 2,
     }
 
     // DisplayMode 0 is the "default mode" the program asks for, which is the automatic one.
@@ -165,30 +118,10 @@ namespace PeerMedia
         PM_PBC_NTFY_JoinerRoleInfo = 3,
     }
 
-    // JOINER_UPDATE reports a joiner's new role, as JoinerRoleInfo does.
-    public enum PM_CONFERENCE_HOST_STATUS
-    {
-        PM_CHOST_STATUS_JOINER_NEW = PMConferenceHostNotifyMessage.PM_PBC_NTFY_JoinerNew,
-        PM_CHOST_STATUS_JOINER_OFF = PMConferenceHostNotifyMessage.PM_PBC_NTFY_JoinerExit,
-        PM_CHOST_STATUS_JOINER_UPDATE = PMConferenceHostNotifyMessage.PM_PBC_NTFY_JoinerRoleInfo,
-    }
-
     public enum PMJoinerRoleId
     {
         PM_JOINER_ID_NORMAL = 0,
         PM_JOINER_ID_CONFERENCE = 1,
-    }
-
-    // A joiner's role when it joins.
-    public enum PMPBCRole
-    {
-        JoinerRole = PMJoinerRoleId.PM_JOINER_ID_NORMAL,
-    }
-
-    // The role the host sets for itself and that makes a joiner the admin.
-    public enum PM_CONF_ROLE
-    {
-        PM_CONF_ROLE_ADMIN = PMJoinerRoleId.PM_JOINER_ID_CONFERENCE,
     }
 
     public enum PM_PBC_EventStream
@@ -214,11 +147,6 @@ namespace PeerMedia
         Logout,
         LoginFail,
         Timeout,
-        // NA (no status) has no twin.
-        PM_DOMAIN_NA = 0,
-        PM_DOMAIN_LOGIN = Login,
-        PM_DOMAIN_LOGOUT = Logout,
-        PM_DOMAIN_LOGIN_FAILED = LoginFail,
     }
 
     public enum BelongingsScanStatus
@@ -231,26 +159,11 @@ namespace PeerMedia
         ProbeDomainStop,
     }
 
-    // BELONGINGS_SCAN, like Progress, carries a device record.
-    public enum PMBelongingsScanStatus
-    {
-        BELONGINGS_SCAN_START = BelongingsScanStatus.Start,
-        BELONGINGS_SCAN = BelongingsScanStatus.Progress,
-        BELONGINGS_SCAN_STOP = BelongingsScanStatus.Stop,
-        BELONGINGS_SCAN_PROBE_START = BelongingsScanStatus.ProbeDomainStart,
-        BELONGINGS_SCAN_PROBE_INPROGRESS = BelongingsScanStatus.ProbeDomainInprogress,
-        BELONGINGS_SCAN_PROBE_STOP = BelongingsScanStatus.ProbeDomainStop,
-    }
-
     public enum BelongingsState
     {
         Discovered = 1,
         RecordUpdate,
         BS_HoldingDiscovered,
-        // A record that answers is added, as a Discovered one; an offline one is removed, as a
-        // RecordUpdate one.
-        BELONGINGS_STATE_RESPONSED = Discovered,
-        BELONGINGS_STATE_OFFLINE = RecordUpdate,
     }
 
     // Only unboxed from the scan report; no value is named by the program.

@@ -377,12 +377,7 @@ namespace PeerMedia
     public class PMPBCManaged
     {
         private IPMPBCGUIDelegate m_GUIDelegate;
-        private Dictionary<string, object> m_ServiceProviders = new Dictionary<string, object>();
-
-        public PMPBCManaged()
-        {
-            m_ServiceProviders["PlayerService_DataService"] = new DataServiceManaged();
-        }
+        private Dictionary<string, object> m_ServiceProviders = new Dictionary<string, object> { { "PlayerService_DataService", new DataServiceManaged() } };
 
         public void SetGUIDelegate(IPMPBCGUIDelegate GUIDelegate)
         {

@@ -55,25 +55,6 @@ namespace PeerMedia
         }
     }
 
-    // A free view of the wall, as GetAvailableView describes it.
-    public class NSInformViewManaged : IDisposable
-    {
-        public readonly uint ID;
-        public int Format;
-        public NSRectManaged Rect;
-
-        internal NSInformViewManaged(uint id, int format, NSRectManaged rect)
-        {
-            ID = id;
-            Format = format;
-            Rect = rect;
-        }
-
-        public void Dispose()
-        {
-        }
-    }
-
     public class NSInformWallManagerManaged : IDisposable
     {
         private IInformWall m_Wall;
@@ -191,17 +172,6 @@ namespace PeerMedia
             return true;
         }
 
-        // Views are made as they are acquired, so a view is free while the wall is set and
-        // started: the one AcquireDisplayView makes next.
-        public bool GetAvailableView(ref NSInformViewManaged View)
-        {
-            if (m_Wall == null || !m_bStarted)
-                return false;
-
-            View = new NSInformViewManaged(m_LastViewID + 1, m_Layout, WallRect());
-            return true;
-        }
-
         public void ReleaseDisplayView(int ViewID, NSIWReturnHandler Handler)
         {
             Dictionary<string, object> result = new Dictionary<string, object>();
@@ -241,12 +211,6 @@ namespace PeerMedia
             result["ErrorCode"] = 0;
             Answer(Handler, result);
             return true;
-        }
-
-        // The wall layout is the display mode; it is set and answered as ChangeDisplayMode does.
-        public int SetWallLayout(int Layout, NSIWReturnHandler Handler)
-        {
-            return ChangeDisplayMode(Layout, Handler) ? 0 : -1;
         }
 
         public bool ChangeAppearance(int ViewID, Dictionary<string, object> Info)

@@ -28,11 +28,10 @@ namespace Validator
         CancelClicked,
     }
 
-    // Both spellings name the one success value; the callers use one each.
+    // Both callers check for UNREG_SUCCESS.
     public enum unregResultParam
     {
         UNREG_SUCCESS = 0,
-        unregSucceeded = UNREG_SUCCESS,
         UNREG_FAILED = 1,
     }
 

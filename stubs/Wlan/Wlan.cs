@@ -35,8 +35,6 @@ namespace TalviVel
 
         public enum Dot11RadioState
         {
-            Unknown = 0,
-            On = 1,
             Off = 2,
         }
 
