@@ -235,11 +235,11 @@ namespace NSSModel
 
         private void OnJoinerLeaving(object Sender, string JoinerID)
         {
-            PMPBCManaged pbc = PMConferenceHostManaged.defaultConferenceHost().GetJoinerPBC(JoinerID);
+            PMPBCManaged pbc = PMConferenceHostManaged.defaultConferenceHost().GetJoinerPBC(this.JoinerID);
             if (pbc == null)
                 return;
-            // The JoinerID parameter hides the field, so both the PBC lookup and the payload use
-            // the leaving joiner's ID.
+            // The JoinerID parameter hides the field: the PBC is this observer's, the payload names
+            // the leaving joiner.
             pbc.IssueCommand2Peer("RemoveJoiner", new Dictionary<string, object> { { "JoinerID", JoinerID } }, null, 0);
         }
 

@@ -206,6 +206,7 @@ namespace DraveRia
             CommandManagerManaged localcmdMgr = NSSModel.PMSystem.GetDefaultPMSystem().m_PMPlayer.GetCommandManager();
             localcmdMgr.AddCommandHandler("EnterFullViewMode", this.OnEnterFullViewMode);
             localcmdMgr.AddCommandHandler("LeaveFullViewMode", this.OnLeaveFullViewMode);
+            OperationManagerManaged.defaultOperationManager().RegisterExecutor("GUIStatusInfoExecutor", this);
 
             // FPS and QuickSync hotkeys, bound as Startup binds Ctrl+Alt+D
             scShowFPSCommand.InputGestures.Add(new KeyGesture(Key.F, ModifierKeys.Control | ModifierKeys.Alt));
