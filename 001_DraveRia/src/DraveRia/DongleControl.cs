@@ -151,7 +151,7 @@ namespace DraveRia
 
                             string sDeviceID = driveObject["PNPDeviceID"].ToString();
                             // Non-USBSTOR devices throw; when GetDriveInfo runs on SearchDrives'
-                            // thread, that exception is not caught there.
+                            // thread, that exception is caught there and the drive is skipped.
                             if (!sDeviceID.StartsWith(@"USBSTOR"))
                             {
                                 throw new Exception(sDriveName + " is not a USB drive.");
@@ -253,7 +253,18 @@ namespace DraveRia
                 DriveInfo drive = d;
 
                 // Get info from another thread.
-                t = new Thread(() => { bResult = GetDriveInfo(drive.Name, ref sLabel, ref sVid, ref sPid); });
+                t = new Thread(() =>
+                {
+                    try
+                    {
+                        bResult = GetDriveInfo(drive.Name, ref sLabel, ref sVid, ref sPid);
+                    }
+                    catch (Exception e)
+                    {
+                        Utility.OutputDebugMessage("GetDriveInfo exception: {0}", e.Message);
+                        bResult = false;
+                    }
+                });
                 t.Start();
                 t.Join();
                 // Drives with an empty volume label are excluded even when they are identified USB
@@ -607,9 +618,9 @@ namespace DraveRia
                 string sAuth = Wlan.getAuthAlgorithm(networkInfo.dot11DefaultAuthAlgorithm);
                 string sCipher = Wlan.getCipherAlgorithm(networkInfo.dot11DefaultCipherAlgorithm);
                 string sKeyType = Wlan.getKeyType(networkInfo.dot11DefaultCipherAlgorithm);
-                sProfileXml = sProfileXml.Replace("{SSID}", ssid_connect);
+                sProfileXml = sProfileXml.Replace("{SSID}", System.Security.SecurityElement.Escape(ssid_connect));
                 sProfileXml = sProfileXml.Replace("{SSIDHEX}", sHexSsid);
-                sProfileXml = sProfileXml.Replace("{KEY}", sKey);
+                sProfileXml = sProfileXml.Replace("{KEY}", System.Security.SecurityElement.Escape(sKey));
                 sProfileXml = sProfileXml.Replace("{AUTH}", sAuth);
                 sProfileXml = sProfileXml.Replace("{CIPHER}", sCipher);
                 sProfileXml = sProfileXml.Replace("{KEYTYPE}", sKeyType);
@@ -836,48 +847,57 @@ namespace DraveRia
                                 if (0 == m_nScanCount)
                                     break;
 
-                                Utility.UiRedraw();
-
-                                // The BSS list is fetched before the available-network list
-                                // because RefreshApList looks up each network's BSSID in
-                                // m_wlanBssEntry.
-                                m_wlanBssEntry = niWlanInterface.GetNetworkBssList();
-                                Utility.OutputDebugMessage("{0}. BSS count: {1}", m_nRefresh, m_wlanBssEntry.Length);
-
-                                m_wlanAvailableEntry = niWlanInterface.GetAvailableNetworkList(WlanGetAvailableNetworkFlags.IncludeAllManualHiddenProfiles);
-
-                                RefreshApList();
-
-                                // The scan chain stops early once an SSID containing
-                                // PairingWindow.PairingRouterName is listed; otherwise it rescans
-                                // until m_nRefresh reaches m_nScanCount. Example: RefreshAp(3,
-                                // ...) allows at most three scans before the finished event is
-                                // set.
-                                int nSsidIndex = IsSsidInAvailableNetworkList(PairingWindow.PairingRouterName);
-
-                                if (-1 != nSsidIndex)
+                                try
                                 {
-                                    // Already found
-                                    m_nScanCount = 0;
-                                    // Setting the event releases a RefreshAp caller waiting with
-                                    // bWait; that wait has no timeout, so every path that ends the
-                                    // chain must set it.
-                                    g_APRefreshFinishedEvent.Set();
-                                }
-                                else
-                                {
-                                    if (m_nRefresh >= m_nScanCount)
+                                    Utility.UiRedraw();
+
+                                    // The BSS list is fetched before the available-network list
+                                    // because RefreshApList looks up each network's BSSID in
+                                    // m_wlanBssEntry.
+                                    m_wlanBssEntry = niWlanInterface.GetNetworkBssList();
+                                    Utility.OutputDebugMessage("{0}. BSS count: {1}", m_nRefresh, m_wlanBssEntry.Length);
+
+                                    m_wlanAvailableEntry = niWlanInterface.GetAvailableNetworkList(WlanGetAvailableNetworkFlags.IncludeAllManualHiddenProfiles);
+
+                                    RefreshApList();
+
+                                    // The scan chain stops early once an SSID containing
+                                    // PairingWindow.PairingRouterName is listed; otherwise it rescans
+                                    // until m_nRefresh reaches m_nScanCount. Example: RefreshAp(3,
+                                    // ...) allows at most three scans before the finished event is
+                                    // set.
+                                    int nSsidIndex = IsSsidInAvailableNetworkList(PairingWindow.PairingRouterName);
+
+                                    if (-1 != nSsidIndex)
                                     {
+                                        // Already found
                                         m_nScanCount = 0;
+                                        // Setting the event releases a RefreshAp caller waiting with
+                                        // bWait; that wait has no timeout, so every path that ends the
+                                        // chain must set it.
                                         g_APRefreshFinishedEvent.Set();
                                     }
                                     else
                                     {
-                                        Utility.OutputDebugMessage("Scan");
+                                        if (m_nRefresh >= m_nScanCount)
+                                        {
+                                            m_nScanCount = 0;
+                                            g_APRefreshFinishedEvent.Set();
+                                        }
+                                        else
+                                        {
+                                            Utility.OutputDebugMessage("Scan");
 
-                                        niWlanInterface.Scan();
-                                        m_nRefresh++;
+                                            niWlanInterface.Scan();
+                                            m_nRefresh++;
+                                        }
                                     }
+                                }
+                                catch (Exception e)
+                                {
+                                    Utility.OutputDebugMessage("Exception: {0}", e.Message);
+                                    m_nScanCount = 0;
+                                    g_APRefreshFinishedEvent.Set();
                                 }
                             }
                             break;
@@ -887,6 +907,11 @@ namespace DraveRia
                         case WlanNotificationCodeAcm.Disconnected:
                             {
                                 Utility.OutputDebugMessage("{0}", ((WlanNotificationCodeAcm)notifyData.notificationCode).ToString());
+                                if ((WlanNotificationCodeAcm)notifyData.notificationCode == WlanNotificationCodeAcm.ScanFail)
+                                {
+                                    m_nScanCount = 0;
+                                    g_APRefreshFinishedEvent.Set();
+                                }
                             }
                             break;
                         default:
@@ -1279,9 +1304,9 @@ namespace DraveRia
             string sAuth = Wlan.getAuthAlgorithm(networkInfo.dot11DefaultAuthAlgorithm);
             string sCipher = Wlan.getCipherAlgorithm(networkInfo.dot11DefaultCipherAlgorithm);
             string sKeyType = Wlan.getKeyType(networkInfo.dot11DefaultCipherAlgorithm);
-            sXml = sXml.Replace("{SSID}", sTargetSsid);
+            sXml = sXml.Replace("{SSID}", System.Security.SecurityElement.Escape(sTargetSsid));
             sXml = sXml.Replace("{SSIDHEX}", sHexSsid);
-            sXml = sXml.Replace("{KEY}", sKey);
+            sXml = sXml.Replace("{KEY}", System.Security.SecurityElement.Escape(sKey));
             sXml = sXml.Replace("{AUTH}", sAuth);
             sXml = sXml.Replace("{CIPHER}", sCipher);
             sXml = sXml.Replace("{KEYTYPE}", sKeyType);
