@@ -72,9 +72,9 @@ namespace DraveRia
                 }
                 plainText = plainBuilder.ToString();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                plainText = ex.Message;
+                plainText = null;
             }
             return plainText;
         }
