@@ -31,9 +31,9 @@ namespace DraveRia
             if (sLanguageName == "English")
                 sLanguageCode = "0409";
 
-            // LanguageIniPath starts as the Language folder, so the file name is appended here,
-            // for example "...\Language\English.lng".
-            LanguageIniPath = LanguageIniPath + sLanguageName + ".lng";
+            // LanguageIniPath holds the Language folder or a file inside it, so the file name is
+            // set within that folder, for example "...\Language\English.lng".
+            LanguageIniPath = Path.Combine(Path.GetDirectoryName(LanguageIniPath), sLanguageName + ".lng");
             // The most recently constructed instance becomes the one GetDefaultGuiService returns.
             g_GuiService = this;
         }
