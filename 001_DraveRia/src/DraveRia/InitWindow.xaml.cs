@@ -232,7 +232,7 @@ namespace DraveRia
                     if (info.Contains(srt[0])) 
                     {
                         Console.WriteLine("20190220 - " + queryObj["Name"] + " [" + queryObj["CommandLine"] + "]");
-                        String cmdline = queryObj["CommandLine"].ToString();
+                        String cmdline = Convert.ToString(queryObj["CommandLine"]);
                         if (cmdline.Contains("/s"))
                             helper = true;
                     }
@@ -831,6 +831,7 @@ namespace DraveRia
                 System.Net.Sockets.Socket clientSocket = serverSocket.Accept();
                 sockets.Add(clientSocket);
                 System.Threading.Thread receiveThread = new System.Threading.Thread(ReceiveMessage);
+                receiveThread.IsBackground = true;
                 receiveThread.Start(clientSocket);
             }
         }
@@ -843,6 +844,7 @@ namespace DraveRia
             serverSocket.Bind(new System.Net.IPEndPoint(ip, 6622));
             serverSocket.Listen(10);
             System.Threading.Thread listenThread = new System.Threading.Thread(ListenClientConnect);
+            listenThread.IsBackground = true;
             listenThread.Start();
         }
 
