@@ -176,24 +176,23 @@ namespace DraveRia
         {
             try
             {
-                if (!System.IO.File.Exists(InitWindow.UiFolder + "\\Position.ini"))
+                if (System.IO.File.Exists(InitWindow.UiFolder + "\\Position.ini"))
                 {
-                    return;
-                }
-                TalviVel.GetIniFile ini = new TalviVel.GetIniFile(InitWindow.UiFolder + "\\Position.ini");
+                    TalviVel.GetIniFile ini = new TalviVel.GetIniFile(InitWindow.UiFolder + "\\Position.ini");
 
-                Title = ini.GetStrValue("Title", "PairingWindow", "");
-                Title = Title;
+                    Title = ini.GetStrValue("Title", "PairingWindow", "");
+                    Title = Title;
 
-                bool visible = true;
-                visible = Convert.ToBoolean(ini.GetIntValue("PairingWindow_FWUpdateBtn", "Visible", 1));
-                if (visible)
-                {
-                    FWUpdateBt.Visibility = Visibility.Visible;
-                }
-                else
-                {
-                    FWUpdateBt.Visibility = Visibility.Hidden;
+                    bool visible = true;
+                    visible = Convert.ToBoolean(ini.GetIntValue("PairingWindow_FWUpdateBtn", "Visible", 1));
+                    if (visible)
+                    {
+                        FWUpdateBt.Visibility = Visibility.Visible;
+                    }
+                    else
+                    {
+                        FWUpdateBt.Visibility = Visibility.Hidden;
+                    }
                 }
             }
 
