@@ -526,6 +526,7 @@ namespace DraveRia
         public void ResetLayout(int type)
         {
             mType = type;
+            RemoveFromParent();
             InitLayout(type);
         }
 
