@@ -1555,12 +1555,12 @@ namespace DraveRia
         }
         /// <summary>
         /// This handler is shared by the login-code, hardware-decode and AirView combos. Whichever
-        /// of them closed, its own selection decides whether the login code box is enabled or is
-        /// cleared and disabled.
+        /// of them closed, the login-code combo's selection decides whether the login code box is
+        /// enabled or is cleared and disabled.
         /// </summary>
         private void CodeSwitch_DropDownClosed(object sender, EventArgs e)
         {
-            System.Windows.Controls.ComboBox cbk = sender as System.Windows.Controls.ComboBox;
+            System.Windows.Controls.ComboBox cbk = CodeSwitchComboBox;
             if (cbk.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("SWITCH_DATA_ON", "SettingWindow", "On"))
             {
                 this.LoginCodeTextBox.IsEnabled = true;
