@@ -29,6 +29,7 @@ namespace DraveRia
                     try
                     {
                         // 23.May.2022 NTP 서버와 접속과 송수신은 다음과 같은 방법으로 처리한다.
+                        socket.ReceiveTimeout = 3000;
                         socket.Connect(ipEndPoint);
                         socket.Send(ntpData);
                         socket.Receive(ntpData);
@@ -36,6 +37,7 @@ namespace DraveRia
                     }
                     catch
                     {
+                        throw;
                     }
                     ulong intPart = BitConverter.ToUInt32(ntpData, 40); //송신 타임스탬프 정수부
                     ulong fractPart = BitConverter.ToUInt32(ntpData, 44); //송신 타임스탬프 소수부
