@@ -171,10 +171,18 @@ namespace NSSModel
             // TimeOutSec is only applied to the non-locking wait; when bLockThread is true, the
             // wait has no limit.
             TimeSpan timeout = TimeSpan.FromSeconds(TimeOutSec);
+            bool bTimedOut = false;
+            object waitGate = new object();
 
             if (bWait)
             {
-                CallBack = OnJobEvent;
+                CallBack = (InData, OutData) =>
+                {
+                    lock (waitGate)
+                    {
+                        if (!bTimedOut) OnJobEvent(InData, OutData);
+                    }
+                };
                 m_CMDReturnEvent.Reset();
             }
 
@@ -195,6 +203,7 @@ namespace NSSModel
                     }
                     else if (NSSModelUtils.Wait(m_CMDReturnEvent, timeout) == false)
                     {
+                        lock (waitGate) { bTimedOut = true; }
                         m_WorkingResult = ResultFailed;
                     }
                 }
