@@ -168,8 +168,8 @@ namespace DraveRia
         bool NSSModel.IInformWallWindow.Show()
         {           
             BecomeNormalWin();
-            // After a hidden Load, the window is already shown, so it is revealed by restoring the
-            // Maximized state instead of calling Show again.
+            // After a hidden Load, the window is hidden again, so it is revealed by restoring the
+            // Maximized state and then calling Show.
             if (!m_bDisappear)
             {
                 Show();
@@ -180,6 +180,7 @@ namespace DraveRia
             {
                 WindowState = System.Windows.WindowState.Maximized;
                 ShowActivated = true;
+                Show();
                 m_bDisappear = false;
                 if (VisibilityChangedHandlerCallback != null)
                     VisibilityChangedHandlerCallback(this, true);
