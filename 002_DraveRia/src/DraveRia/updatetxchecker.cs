@@ -133,13 +133,16 @@ namespace DraveRia
         }
 
         /// <summary>
-        /// Dropping the thread reference does not stop a running worker; only the controller is
-        /// released and replaced.
+        /// Waits for a running worker to finish before the controller is released and replaced.
         /// </summary>
         private static void cancelTask()
         {
             if (workingThread != null)
             {
+                if (workingThread != Thread.CurrentThread)
+                {
+                    workingThread.Join();
+                }
                 workingThread = null;
             }
             if (controller != null)
@@ -166,7 +169,7 @@ namespace DraveRia
         }
 
         /// <summary>
-        /// Synchronous, unlike the send tasks, and replaces any controller a running task is using.
+        /// Synchronous, unlike the send tasks, and waits for a running task before replacing its controller.
         /// </summary>
         public static bool checkForHIDDevice()
         {
