@@ -735,7 +735,9 @@ namespace NSSModel
 
             // Reset first so a stale result from an earlier call cannot pass as this one's answer.
             m_WorkingCallError = ERROR.ERROR_UNINIT;
-            m_CSPBC.Command("PM_PBC_CMD_Set_Attributes", inData, OnSetAttrReturn); 
+            if (!m_CSPBC.Command("PM_PBC_CMD_Set_Attributes", inData, OnSetAttrReturn)) {
+                return ERROR.ERROR_INVALID_REQUEST;
+            }
             // Waits with no timeout for OnSetAttrReturn to set m_CMDReturnEvent and fill
             // m_WorkingCallError. Only one such call may be outstanding at a time, because they
             // all share that event and field.
@@ -770,7 +772,9 @@ namespace NSSModel
                 System.Console.WriteLine("issue command failed!!!");
                 inData = new Dictionary<string, Object>();
                 inData["RoleType"] = 1; // joiner
-                m_CSPBC.Command("PM_PBC_CMD_Set_Attributes", inData, OnSetAttrReturn);
+                if (!m_CSPBC.Command("PM_PBC_CMD_Set_Attributes", inData, OnSetAttrReturn)) {
+                    return ERROR.ERROR_INVALID_REQUEST;
+                }
                 NSSModelUtils.Wait(m_CMDReturnEvent, NSSModelUtils.InfiniteTimeout);
                 if (m_WorkingCallError < ERROR.RET_SUCCESS) {
                     return m_WorkingCallError;
@@ -822,7 +826,9 @@ namespace NSSModel
 
             Dictionary<string, object> inData = new Dictionary<string, Object>();
             inData["RoleType"] = 1; // joiner
-            m_CSPBC.Command("PM_PBC_CMD_Set_Attributes", inData, OnSetAttrReturn);
+            if (!m_CSPBC.Command("PM_PBC_CMD_Set_Attributes", inData, OnSetAttrReturn)) {
+                return ERROR.ERROR_INVALID_REQUEST;
+            }
             NSSModelUtils.Wait(m_CMDReturnEvent, NSSModelUtils.InfiniteTimeout);
             // If the server refuses the joiner role, the presenter handlers and the joiner list
             // stay in place and the mode stays kConfControl.
@@ -924,6 +930,11 @@ namespace NSSModel
         public int StartFeature(NSSFeature Feature, Dictionary<string, Object> Options)
         {
             if (m_CSPBC == null)
+            {
+                return ERROR.ERROR_INVALID_REQUEST;
+            }
+
+            if (m_FeatureStatue != (int)NSSModel.FeatureStatus.kStopped)
             {
                 return ERROR.ERROR_INVALID_REQUEST;
             }
@@ -1165,9 +1176,9 @@ namespace NSSModel
             }
 
             // The Joiner argument is used only for its id; the stored object is the one acted on.
-            // An id not in the list throws KeyNotFoundException rather than reaching the null
+            // An id not in the list leaves m_WorkingJoiner null and is reported by the null
             // check.
-            m_WorkingJoiner = (NSSJoiner)(m_Joiners[Joiner.JoinerID]);
+            m_WorkingJoiner = m_Joiners.ContainsKey(Joiner.JoinerID) ? (NSSJoiner)(m_Joiners[Joiner.JoinerID]) : null;
 
             if (m_WorkingJoiner == null)
                 return ERROR.ERROR_INVALID_JOINERS;
@@ -1202,14 +1213,17 @@ namespace NSSModel
                 return ERROR.ERROR_INVALID_REQUEST;
             }
 
-            m_WorkingJoiner = (NSSJoiner)(m_Joiners[Joiner.JoinerID]);
+            m_WorkingJoiner = m_Joiners.ContainsKey(Joiner.JoinerID) ? (NSSJoiner)(m_Joiners[Joiner.JoinerID]) : null;
 
             if (m_WorkingJoiner == null)
                 return ERROR.ERROR_INVALID_JOINERS;
 
-            // Unlike the start path, m_WorkingJoiner is left set after this, so later
-            // CancelOperation calls still go to this joiner.
-            return m_WorkingJoiner.StopFeature(Feature);
+            // As in the start path, m_WorkingJoiner is set only while the stop runs.
+            int ret = m_WorkingJoiner.StopFeature(Feature);
+
+            m_WorkingJoiner = null;
+
+            return ret;
         }
 
         private NSSJoiner m_WorkingJoiner = null;
@@ -1279,8 +1293,8 @@ namespace NSSModel
 	        case PM.OBJECT_STATUS_STOPPED:
 
 			    // Stop and suspend apply only to the feature handle claimed when it ran. A stop
-			    // arriving before any run would throw here, because m_hFeatureDT is still null.
-			    if(m_hFeatureDT.Equals(FeatureHandle) == false)
+			    // arriving before any run is ignored, because m_hFeatureDT is still null.
+			    if(m_hFeatureDT == null || m_hFeatureDT.Equals(FeatureHandle) == false)
 				    return ;
                 
                 if (Application.Current == null)
@@ -1293,7 +1307,7 @@ namespace NSSModel
 	            
 	        case PM.OBJECT_STATUS_SUSPEND:
 
-			    if(m_hFeatureDT.Equals(FeatureHandle) == false)
+			    if(m_hFeatureDT == null || m_hFeatureDT.Equals(FeatureHandle) == false)
 				    return ;
                 
                 if (Application.Current == null)
@@ -1641,15 +1655,15 @@ namespace NSSModel
                 m_CurrentFeature.OnFeatureDidStop();
             }
 
-		    // The handle is cleared before the status changes, so listeners on kStopped can start
-		    // a new feature that claims a fresh handle.
+		    // The handle and feature are cleared before the status changes, so listeners on
+		    // kStopped can start a new feature that claims a fresh handle.
 		    m_hFeatureDT = null;
-            FeatureStatus = (int)NSSModel.FeatureStatus.kStopped;
             
             // This assumes CurrentFeature is still set; it is only null-checked above for
             // OnFeatureDidStop.
             CurrentFeature.m_nSSServer = null;
             CurrentFeature = null;
+            FeatureStatus = (int)NSSModel.FeatureStatus.kStopped;
 	    }
 
         private void execSetScreenSuspendContextInGUIThread(string FeatureName, Object hFeature)
