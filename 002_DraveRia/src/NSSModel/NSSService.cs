@@ -328,6 +328,7 @@ namespace NSSModel
             NSSOfferJob offerJob = new NSSOfferJob();
             offerJob.Init("NSS_CMD_StopFeature", null, this);
             this.m_pOfferJob = offerJob;
+            this.m_StopMirrorFinishEvent.Reset();
             this.m_pOfferJob.DoJob(jobData);
 
             if (bWait == false)
@@ -335,7 +336,6 @@ namespace NSSModel
                 return (int)NSS_ERRORCODE.NSS_OK;
             }
 
-            this.m_StopMirrorFinishEvent.Reset();
             NSSModelUtils.Wait(this.m_StopMirrorFinishEvent, NSSModelUtils.InfiniteTimeout);
             return (int)NSS_ERRORCODE.NSS_OK;
         }
@@ -694,8 +694,8 @@ namespace NSSModel
             if (Thread.CurrentThread == m_GuiThread)
             {
                 this.m_WorkingCallError = (int)NSS_ERRORCODE.NSS_GENERAL_ERROR;
-                noerr = this.m_InformWallManager.ChangeDisplayMode(NewModeID, new NSIWReturnHandler(OnChangeDisplayModeReturn));
                 this.m_CMDReturnEvent.Reset();
+                noerr = this.m_InformWallManager.ChangeDisplayMode(NewModeID, new NSIWReturnHandler(OnChangeDisplayModeReturn));
                 NSSModelUtils.Wait(this.m_CMDReturnEvent, NSSModelUtils.InfiniteTimeout);
                 if (noerr == false || m_WorkingCallError < (int)NSS_ERRORCODE.NSS_OK)
                 {
@@ -710,8 +710,8 @@ namespace NSSModel
                 Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     this.m_WorkingCallError = (int)NSS_ERRORCODE.NSS_GENERAL_ERROR;
-                    noerr = this.m_InformWallManager.ChangeDisplayMode(NewModeID, new NSIWReturnHandler(OnChangeDisplayModeReturn));
                     this.m_CMDReturnEvent.Reset();
+                    noerr = this.m_InformWallManager.ChangeDisplayMode(NewModeID, new NSIWReturnHandler(OnChangeDisplayModeReturn));
                     NSSModelUtils.Wait(this.m_CMDReturnEvent, NSSModelUtils.InfiniteTimeout);
                     if (noerr == false || m_WorkingCallError < (int)NSS_ERRORCODE.NSS_OK)
                     {
@@ -889,7 +889,7 @@ namespace NSSModel
                 }
             }
 
-            if (noerr == false)
+            if (noerr == false && m_InformWallManager != null)
             {
                 m_InformWallManager.Dispose();
                 m_InformWallManager = null;
@@ -1260,7 +1260,10 @@ namespace NSSModel
             Joiner.JoinerPBC = pbcMgr;
             
             /* notify GUI the session is complete */
-            this.JoinersEntered(this, Joiner);
+            if (this.JoinersEntered != null)
+            {
+                this.JoinersEntered(this, Joiner);
+            }
         }
 
         private void execJoinerLeave(string JoinerID, int RoleType)
@@ -1667,9 +1670,14 @@ namespace NSSModel
                     if (jobParams.ContainsKey("NextName")) JoinerID = (String)jobParams["NextName"];
                     if (JoinerID != "")
                     {
-                        NSSHostJoiner joiner = (NSSHostJoiner)this.m_Joiners[JoinerID];
-                        joiner.DisplayID = Job.m_DisplayID;
-                        joiner.LastPresentTime = NSSModelUtils.CurrentTimeStamp;
+                        // A joiner that left before the transfer finished is skipped.
+                        Object joinerObj;
+                        if (this.m_Joiners.TryGetValue(JoinerID, out joinerObj))
+                        {
+                            NSSHostJoiner joiner = (NSSHostJoiner)joinerObj;
+                            joiner.DisplayID = Job.m_DisplayID;
+                            joiner.LastPresentTime = NSSModelUtils.CurrentTimeStamp;
+                        }
                     }
                 }
             }
