@@ -63,7 +63,7 @@ namespace DraveRia
 
         /// <summary>
         /// True while the window exists as a hidden, minimized handle that has never really been
-        /// shown; Show restores it instead of calling Show again, and Hide does nothing.
+        /// shown; Show restores it to maximized before showing it, and Hide does nothing.
         /// </summary>
         bool m_bDisappear = false;
 
@@ -128,11 +128,12 @@ namespace DraveRia
             }
             else
             {
-                // Parked window: the handle already exists, so only the maximized, activating
-                // state is set and the flag is cleared.
+                // Parked window: the handle already exists, so the maximized, activating
+                // state is set, the flag is cleared and the window is shown.
                 WindowState = WindowState.Maximized;
                 ShowActivated = true;
                 m_bDisappear = false;
+                Show();
                 if (VisibilityChanged != null)
                     VisibilityChanged(this, true);
             }
