@@ -56,6 +56,7 @@ namespace DraveRia
         long m_DataOffset;
         long m_DataLen;
         MemoryStream m_ReadStream;
+        byte[] m_RecvBuffer;
 
       public string m_JoinerID;
 
@@ -248,12 +249,14 @@ namespace DraveRia
                             return;
                         }
 
+                        if (m_BufferOffset == 0L || m_RecvBuffer == null || m_RecvBuffer.Length != m_BufferLength)
+                            m_RecvBuffer = new byte[m_BufferLength];
+
+                        IntPtr bufferptr = (IntPtr)InData["Data"];
+                        Marshal.Copy(bufferptr, m_RecvBuffer, (Int32)m_BufferOffset, (Int32)uiDataLen);
                         m_BufferOffset += uiDataLen;
 
-
-                        byte[] bytes64 = new byte[uiDataLen];
-                        IntPtr bufferptr = (IntPtr)InData["Data"];
-                        Marshal.Copy(bufferptr, bytes64, 0, (Int32)uiDataLen);
+                        byte[] bytes64 = m_RecvBuffer;
 
                         if (m_BufferOffset == m_BufferLength)
                         {
