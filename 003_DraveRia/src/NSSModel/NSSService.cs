@@ -49,8 +49,7 @@ namespace NSSModel
         }
         private JoinerEnterEventHandler m_JoinersEntered;
         /// <summary>
-        /// Raised directly from execJoinerNew with no null check, so a handler must be attached
-        /// before the first joiner arrives.
+        /// Raised from execJoinerNew only when a handler is attached.
         /// </summary>
         public event JoinerEnterEventHandler JoinersEntered
         {
@@ -679,7 +678,10 @@ namespace NSSModel
             pbc.SetGUIDelegate(joiner);
             joiner.JoinerPBC = pbc;
 
-            m_JoinersEntered(this, joiner);
+            if (m_JoinersEntered != null)
+            {
+                m_JoinersEntered(this, joiner);
+            }
 
         }
 
@@ -1172,9 +1174,13 @@ namespace NSSModel
                     }
                     if (JoinerID != "")
                     {
-                        // The indexer throws if the joiner left before the transfer finished.
-                        NSSHostJoiner pJoiner = (NSSHostJoiner)m_Joiners[JoinerID];
-                        pJoiner.DisplayID = Job.m_DisplayID;
+                        // A joiner that left before the transfer finished is skipped.
+                        Object pJoinerObj;
+                        if (m_Joiners.TryGetValue(JoinerID, out pJoinerObj))
+                        {
+                            NSSHostJoiner pJoiner = (NSSHostJoiner)pJoinerObj;
+                            pJoiner.DisplayID = Job.m_DisplayID;
+                        }
                     }
                 }
             }
