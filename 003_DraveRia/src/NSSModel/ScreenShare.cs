@@ -210,7 +210,8 @@ namespace NSSModel
                         // This blocks the GUI thread until OnSetWallLayoutReturn sets the event,
                         // so that callback must be able to run on another thread; it sets the
                         // event directly for that reason rather than going through the dispatcher.
-                        NSSModelUtils.Wait(m_CMDReturnEvent, NSSModelUtils.InfiniteTimeout);
+                        if (iRet >= 0)
+                            NSSModelUtils.Wait(m_CMDReturnEvent, NSSModelUtils.InfiniteTimeout);
                         if (iRet < 0 || m_WorkingCallError < 0)
                         {
                             PMSystem.OutputDebugMessage("Change wall layout failed!!!");
@@ -221,6 +222,17 @@ namespace NSSModel
                         // call SetWallLayout(-1) only when this job changed the layout itself.
                         m_bNeedToRestoreWallLayout = true;
                         blret = m_InformWallManager.GetAvailableView(ref availabeview);
+                        if (blret == false || availabeview == null)
+                        {
+                            PMSystem.OutputDebugMessage("Get available view failed!!!");
+                            m_WorkingCallError = -1;
+                            iRet = m_InformWallManager.SetWallLayout(-1, OnSetWallLayoutReturn);
+                            if (iRet >= 0)
+                                NSSModelUtils.Wait(m_CMDReturnEvent, NSSModelUtils.InfiniteTimeout);
+                            m_bNeedToRestoreWallLayout = false;
+                            m_Service.OnJobFinish(this, -11, null, m_JobName);
+                            return;
+                        }
                     }
                     nDispMode = m_InformWallManager.GetCurrentLayout();
                     nDispalyID = availabeview.ID;
