@@ -1173,13 +1173,13 @@ namespace DraveRia
 
         /// <summary>
         /// The XAML attaches this handler to the code switch, hardware decode and AirView combo
-        /// boxes. Whichever of them closes, its On/Off choice enables or clears the login code box.
-        /// It fires only when a drop-down closes, so changing the selection with arrow keys on a
-        /// closed box does not touch the login code box.
+        /// boxes. Whichever of them closes, the code switch's On/Off choice enables or clears the
+        /// login code box. It fires only when a drop-down closes, so changing the selection with
+        /// arrow keys on a closed box does not touch the login code box.
         /// </summary>
         private void CodeSwitch_DropDownClosed(object sender, EventArgs e)
         {
-            var cmb = sender as ComboBox;
+            var cmb = CodeSwitchComboBox;
             if (cmb.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("SWITCH_DATA_ON", "SettingWindow", "On"))
             {
                 LoginCodeTextBox.IsEnabled = true; 
