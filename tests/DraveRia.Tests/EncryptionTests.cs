@@ -26,5 +26,14 @@ namespace DraveRia.Tests
             Assert.False(Encryption.VerifyFile(Md5Hex(body).Substring(0, 31)));
             Assert.False(Encryption.VerifyFile(null));
         }
+
+        // A body that passes the hash but does not decrypt gives nothing, not the error text.
+        [Fact]
+        public void DamagedConfigDecryptsToNothing()
+        {
+            string body = "not*base64";
+
+            Assert.Null(Encryption.DecryptFile(Md5Hex(body) + body));
+        }
     }
 }

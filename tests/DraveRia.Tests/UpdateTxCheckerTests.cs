@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace DraveRia.Tests
@@ -36,6 +37,38 @@ namespace DraveRia.Tests
                 Assert.Equal(code, Code);
                 Assert.Equal(type, Type);
             }
+        }
+
+        class HeldSend : UpdateTxChecker.Callbacks
+        {
+            public readonly ManualResetEvent Reporting = new ManualResetEvent(false);
+            public readonly ManualResetEvent Release = new ManualResetEvent(false);
+
+            public void onFinish(UpdateTxChecker.SendingDataType type)
+            {
+                Reporting.Set();
+                Release.WaitOne();
+            }
+
+            public void onError(UpdateTxChecker.UpdateResult code, UpdateTxChecker.SendingDataType type)
+            {
+                onFinish(type);
+            }
+        }
+
+        // The settings windows check for the HID device while a send may still run; the check
+        // must not take the controller from under that send.
+        [Fact]
+        public void DeviceCheckWaitsForTheRunningSend()
+        {
+            HeldSend send = new HeldSend();
+            UpdateTxChecker.checkForSendFWTask(send, "");
+            Assert.True(send.Reporting.WaitOne(5000), "no callback");
+
+            Task<bool> check = Task.Run(() => UpdateTxChecker.checkForHIDDevice());
+            Assert.False(check.Wait(300));
+            send.Release.Set();
+            Assert.True(check.Wait(5000));
         }
 
         [Fact]
