@@ -55,7 +55,7 @@ namespace DraveRia
             if (File.Exists(LanguageIniPath))
             {
                 GetIniFile LangIni = new GetIniFile(LanguageIniPath);
-                string KeyValue = System.Convert.ToString(LangIni.GetStrValue(Session, Key, string.Empty));
+                string KeyValue = LangIni.GetStrValue(Session, Key, string.Empty);
                 // Turns the two characters backslash and n from the file into a real line break.
                 KeyValue = KeyValue.Replace("\\n", "\n");    // newline fix
                 // A key that is absent or empty falls back to DefaultString.

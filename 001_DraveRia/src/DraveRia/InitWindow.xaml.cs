@@ -292,9 +292,6 @@ namespace DraveRia
             HostName = m_Setting.m_serverName;
             mAllowTxPairing = m_Setting.AllowTxPairing;
 
-            HostName = m_Setting.m_serverName;
-            // HostName is assigned twice from the same setting. The second assignment changes
-            // nothing.
             if (m_Setting.m_codeSwitch == 2)
             {
                 byte[] rndBytes = new byte[4];
@@ -1150,7 +1147,7 @@ namespace DraveRia
                 bSelfTestSelection = System.Convert.ToBoolean(ini.GetIntValue("SelfTestDialog", "Enable", 0));
 
                 // The discovery waiting time defaults to 20.
-                m_bWaitingTime = Convert.ToInt32(ini.GetIntValue("Functions", "WaitingDiscoveryTime", 20));
+                m_bWaitingTime = ini.GetIntValue("Functions", "WaitingDiscoveryTime", 20);
 
                 //Update the Advance Protocol on LanDomain
                 int advprotocol = ini.GetIntValue("Functions", "LanAdvProtocol", 0);
@@ -1269,7 +1266,7 @@ namespace DraveRia
 
                 try
                 {
-                    passcodetime = Convert.ToInt32(fuiIni.GetIntValue("PairingConfig", "PassCodeTime", 180));
+                    passcodetime = fuiIni.GetIntValue("PairingConfig", "PassCodeTime", 180);
 
                 }
                 catch
@@ -1297,9 +1294,9 @@ namespace DraveRia
                 // The AirView settings are posted even when AirView is disabled. Only the web
                 // server start depends on the flag.
                 enableOn = Convert.ToBoolean(ini.GetIntValue("AirView", "Enable", 0));
-                int width = Convert.ToInt32(ini.GetIntValue("AirView", "Width", 1920));
-                int height = Convert.ToInt32(ini.GetIntValue("AirView", "Height", 1080));
-                int quality = Convert.ToInt32(ini.GetIntValue("AirView", "Quality", 1));
+                int width = ini.GetIntValue("AirView", "Width", 1920);
+                int height = ini.GetIntValue("AirView", "Height", 1080);
+                int quality = ini.GetIntValue("AirView", "Quality", 1);
 
                 PeerMedia.NotificationManagerManaged center = PeerMedia.NotificationManagerManaged.defaultNotificationManager();
                 Dictionary<string, object> data1 = new Dictionary<string, object>();
@@ -1404,7 +1401,7 @@ namespace DraveRia
             {
                 // The relative path is resolved against the current directory at the time of the
                 // call.
-                string workingDirectory = string.Format(@"WebServer");
+                string workingDirectory = "WebServer";
                 process = new Process();
 
                 process.StartInfo.WorkingDirectory = workingDirectory;

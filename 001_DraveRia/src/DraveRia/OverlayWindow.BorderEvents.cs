@@ -882,8 +882,8 @@ namespace DraveRia
 
             foreach (var pair in m_dicViewBorders)
             {
-                Border border = (Border)pair.Key;
-                NSInformViewInformManaged inform = (NSInformViewInformManaged)pair.Value;
+                Border border = pair.Key;
+                NSInformViewInformManaged inform = pair.Value;
                 // Rect is in physical pixels and Width in device-independent units. For example,
                 // 1920 px at a factor of 1.5 gives a width of 1280. A factor of 0 leaves the size
                 // unchanged instead of dividing by zero.
@@ -952,7 +952,7 @@ namespace DraveRia
             int frame = Convert.ToInt32(theData["FrameCount"]);
             int time = Convert.ToInt32(theData["TimeElasped"]);
             // The division is done in float, so a time of 0 gives infinity instead of throwing.
-            this.m_fpsReal = (int)frame / ((float)time / 1000);
+            this.m_fpsReal = frame / ((float)time / 1000);
             if (this.m_fpsReal < this.m_fpsMin || this.m_fpsMin < 0)
             {
                 this.m_fpsMin = this.m_fpsReal;
@@ -986,7 +986,7 @@ namespace DraveRia
         {
             foreach (var pair in m_dicViewBorders)
             {
-                Border border = (Border)pair.Key;
+                Border border = pair.Key;
                 Viewbox viewbox = (Viewbox)border.FindName("StatusInfoViewbox");
                 if (viewbox != null)
                 {

@@ -421,7 +421,7 @@ namespace DraveRia
 
                            // BPS values are shown with an "Mb" suffix. RTT is logged above but not
                            // displayed.
-                           textBox.Text = textBox.Text = "FPS : " + fFPS + "\r\nBPS : " + fBPS + "Mb\r\nFPS_MAX : " + fFPSMax + "\r\nBPS_MAX : " + fBPSMax + "Mb\r\nRSSI : " + rssi_percent + "% / " + rssi_dB + "dB\r\n";
+                           textBox.Text = "FPS : " + fFPS + "\r\nBPS : " + fBPS + "Mb\r\nFPS_MAX : " + fFPSMax + "\r\nBPS_MAX : " + fBPSMax + "Mb\r\nRSSI : " + rssi_percent + "% / " + rssi_dB + "dB\r\n";
                            break;
                        }
                    }

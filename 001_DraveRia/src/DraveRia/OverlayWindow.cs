@@ -259,7 +259,7 @@ namespace DraveRia
             // not the nearest one. It returns null when obj has no children or no match exists.
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
             {
-                DependencyObject child = (DependencyObject)VisualTreeHelper.GetChild(obj, i);
+                DependencyObject child = VisualTreeHelper.GetChild(obj, i);
                 // If this child is not a match, the search descends into it before moving to the
                 // next sibling.
                 if (child != null && child is childItem)

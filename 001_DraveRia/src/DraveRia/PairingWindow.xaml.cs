@@ -181,7 +181,6 @@ namespace DraveRia
                     TalviVel.GetIniFile ini = new TalviVel.GetIniFile(InitWindow.UiFolder + "\\Position.ini");
 
                     Title = ini.GetStrValue("Title", "PairingWindow", "");
-                    Title = Title;
 
                     bool visible = true;
                     visible = Convert.ToBoolean(ini.GetIntValue("PairingWindow_FWUpdateBtn", "Visible", 1));
@@ -1119,9 +1118,7 @@ namespace DraveRia
 
         private List<string> getUSBPaths()
         {
-            List<string> drivers = new List<string>();
-            drivers = DongleControl.SearchDrives();
-            return drivers;
+            return DongleControl.SearchDrives();
         }
 
         private void UpdateToDevice()

@@ -774,7 +774,6 @@ namespace DraveRia
         }
         public Double doubleStringToDouble(String inputStr)
         {
-            NumberFormatInfo provider = System.Globalization.CultureInfo.CurrentUICulture.NumberFormat;
             Double l = Double.Parse(inputStr, System.Globalization.CultureInfo.InvariantCulture);
 
             return l;

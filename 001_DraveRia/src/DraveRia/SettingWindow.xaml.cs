@@ -1119,10 +1119,10 @@ namespace DraveRia
 
                 // FindWindow returns 0 when no window has exactly this title, and then no message
                 // is sent.
-                IntPtr hWnd = (IntPtr)FindWindow(null, "Software Update");
-                if (hWnd.ToInt32() > 0)
+                int hWnd = FindWindow(null, "Software Update");
+                if (hWnd > 0)
                 {
-                    SendMessage(hWnd.ToInt32(), -1, 0, 0);
+                    SendMessage(hWnd, -1, 0, 0);
                 }
             }
         }
@@ -1145,7 +1145,7 @@ namespace DraveRia
                     foreach (var item in filesArray)
                     {
                         // The desktop file keeps the last path segment as its name.
-                        string[] Chtest = item.Split(System.Convert.ToChar(Path.DirectorySeparatorChar));
+                        string[] Chtest = item.Split(Path.DirectorySeparatorChar);
                         // File.Copy does not overwrite, so it throws when the file already exists
                         // on the desktop. The empty catch then ends the loop silently and any
                         // later files stay uncopied.
@@ -1179,8 +1179,7 @@ namespace DraveRia
         /// </summary>
         private void CodeSwitch_DropDownClosed(object sender, EventArgs e)
         {
-            var cmb = CodeSwitchComboBox;
-            if (cmb.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("SWITCH_DATA_ON", "SettingWindow", "On"))
+            if (CodeSwitchComboBox.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("SWITCH_DATA_ON", "SettingWindow", "On"))
             {
                 LoginCodeTextBox.IsEnabled = true; 
             }

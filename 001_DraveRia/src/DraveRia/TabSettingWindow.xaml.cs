@@ -436,7 +436,6 @@ namespace DraveRia
                     TalviVel.GetIniFile myIni = new TalviVel.GetIniFile(InitWindow.UiFolder + "\\Position.ini");
 
                     this.Title = myIni.GetStrValue("Title", "TabSettingWindow", "");
-                    this.Title = Title;
 
                     bool bSoftAPModePanel = true;
                     // The SoftAP panel is visible by default (1). The pairing button below is
@@ -1560,8 +1559,7 @@ namespace DraveRia
         /// </summary>
         private void CodeSwitch_DropDownClosed(object sender, EventArgs e)
         {
-            System.Windows.Controls.ComboBox cbk = CodeSwitchComboBox;
-            if (cbk.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("SWITCH_DATA_ON", "SettingWindow", "On"))
+            if (CodeSwitchComboBox.SelectedItem.ToString() == GuiService.GetDefaultGuiService().GetLanuageString("SWITCH_DATA_ON", "SettingWindow", "On"))
             {
                 this.LoginCodeTextBox.IsEnabled = true;
                 SetLoginCodeStatus();

@@ -888,7 +888,7 @@ namespace DraveRia
                 {
                     // An empty or missing GridCoordinate keeps the default: a single empty grid
                     // named gdWinContainer.
-                    string strTmp = (string)configReader.stringValueForAttribute("_Value_", "GridCoordinate", "");
+                    string strTmp = configReader.stringValueForAttribute("_Value_", "GridCoordinate", "");
                     if ((strTmp != null) && (strTmp != ""))
                     {
                         strGridCoordinate = strTmp;

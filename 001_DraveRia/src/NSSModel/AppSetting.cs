@@ -193,7 +193,7 @@ namespace NSSModel
             RegistryKey hAVKey = null;
 
             TalviVel.GetIniFile UIFunc = new TalviVel.GetIniFile(DraveRia.InitWindow.UiFolder + "\\Functions.ini");
-            Setting.MaxConcurrentPresenter = Convert.ToInt32(UIFunc.GetIntValue("CustomerPreSet", "MaxConcurrentPresenter", 1));
+            Setting.MaxConcurrentPresenter = UIFunc.GetIntValue("CustomerPreSet", "MaxConcurrentPresenter", 1);
             // This is a static field, so the INI value applies to every instance, not just
             // Setting.
             m_RemoteCursorMode = UIFunc.GetIntValue("CustomerPreSet", "RemoteCursorMode", 1);
@@ -209,13 +209,13 @@ namespace NSSModel
             Setting.AllowAirplayYoutube = Convert.ToBoolean(UIFunc.GetIntValue("CustomerPreSet", "AllowAirplayYoutube", 0));
             Setting.AllowRTSP = Convert.ToBoolean(UIFunc.GetIntValue("CustomerPreSet", "AllowRTSP", 0));
             Setting.AllowTxPairing = Convert.ToBoolean(UIFunc.GetIntValue("CustomerPreSet", "AllowTxPairing", 0));
-            Setting.m_codeSwitch = Convert.ToInt32(UIFunc.GetIntValue("CustomerPreSet", "LoginSwitch", 2));
-            Setting.m_netPrioritySwitch = Convert.ToInt32(UIFunc.GetIntValue("CustomerPreSet", "NetPrioritySwitch", 1));
+            Setting.m_codeSwitch = UIFunc.GetIntValue("CustomerPreSet", "LoginSwitch", 2);
+            Setting.m_netPrioritySwitch = UIFunc.GetIntValue("CustomerPreSet", "NetPrioritySwitch", 1);
             Setting.m_bHardwareDecodeEnable = Convert.ToBoolean(UIFunc.GetIntValue("CustomerPreSet", "HardwareDecodeEnable", 0));
             Setting.m_bAirViewEnable = Convert.ToBoolean(UIFunc.GetIntValue("CustomerPreSet", "AirViewEnable", 1));
             // The field is written directly, so NetworkPairingModeChanged does not fire for the
             // INI value. The values above that go through properties do raise their events.
-            Setting.m_bNetworkPairingMode = Convert.ToInt32(UIFunc.GetIntValue("NetworkPairing", "PairingMode", 0));
+            Setting.m_bNetworkPairingMode = UIFunc.GetIntValue("NetworkPairing", "PairingMode", 0);
             int os_ver = System.Environment.OSVersion.Version.Major;
             int os_min = System.Environment.OSVersion.Version.Minor;
             // Chooses D3D11 only when both the reported major version is at least 6 and the minor

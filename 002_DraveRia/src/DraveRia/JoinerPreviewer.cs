@@ -295,7 +295,7 @@ namespace DraveRia
         private void ProcessHeaderBuffer(byte[] byteBuffer)
         {
             UInt64 temp = BitConverter.ToUInt64(byteBuffer, 0);
-            m_DataLen = (long)IPAddress.NetworkToHostOrder((long)temp);
+            m_DataLen = IPAddress.NetworkToHostOrder((long)temp);
 
             m_DataOffset = 0;
         }

@@ -187,7 +187,6 @@ namespace DraveRia
 
         public static bool checkForSendPairingToUSBTask(Callbacks callback, PairingWindow.USBData device_name, PairingWindow.USBData router_name, PairingWindow.USBData router_pwd, PairingWindow.USBData ip_address)
         {
-            bool retReult = false;
             cancelTask();
             bool successFlag = false;
             UpdateResult returnCode = UpdateResult.kPS_Finish;
@@ -258,7 +257,7 @@ namespace DraveRia
             workingThread.Start();
             // Returns before the thread finishes, so this value carries no result; the outcome
             // arrives only through the callback.
-            return retReult;
+            return false;
         }
 
     }

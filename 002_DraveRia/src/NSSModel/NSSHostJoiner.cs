@@ -136,7 +136,6 @@ namespace NSSModel
 
         void IPMPBCGUIDelegate.OnPBCStatusChanged(object PBCHandle, int State, Dictionary<string, object> Info)
         {
-            int i = State;
         }
 
 

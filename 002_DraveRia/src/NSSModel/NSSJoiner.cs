@@ -118,7 +118,7 @@ namespace NSSModel
             if (m_OperationError != 0)
             {
                 // something wrong
-                retValue = (int)m_OperationError;
+                retValue = m_OperationError;
             }
             else
             {
@@ -174,7 +174,7 @@ namespace NSSModel
             if (m_OperationError != 0)
             {
                 // something wrong
-                retValue = (int)m_OperationError;
+                retValue = m_OperationError;
             }
             else
             {

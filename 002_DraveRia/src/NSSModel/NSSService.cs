@@ -554,7 +554,7 @@ namespace NSSModel
 
             Dictionary<string, Object> jobData = new Dictionary<string, Object>();
             jobData["NextName"] = DeviceID;
-            jobData["FeatureID"] = (uint)FeatureID;
+            jobData["FeatureID"] = FeatureID;
 
             NSSOfferJob offerJob = new NSSOfferJob();
             offerJob.Init("NS_CMD_Transfer", null, this);
@@ -570,7 +570,7 @@ namespace NSSModel
 
             Dictionary<string, Object> jobData = new Dictionary<string, Object>();
             jobData["JoinerID"] = DeviceID;
-            jobData["FeatureID"] = (uint)FeatureID;
+            jobData["FeatureID"] = FeatureID;
 
             NSSOfferJob offerJob = new NSSOfferJob();
             offerJob.Init("NSS_CMD_StopFeature", null, this);
@@ -1059,8 +1059,7 @@ namespace NSSModel
                 return info;
             }
 
-            NSInformViewInformManaged info2 = null;
-            return info2;
+            return null;
         }
 
         public void Release_AcquiredDisplayView(int ViewID)

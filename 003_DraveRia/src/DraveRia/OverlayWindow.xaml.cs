@@ -221,7 +221,7 @@ namespace DraveRia
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            var helper = new WindowInteropHelper((Window)(this));
+            var helper = new WindowInteropHelper(this);
             int exStyle = (int)TalviVel.User32Api.GetWindowLong(helper.Handle, (int)GetWindowLongFields.GWL_EXSTYLE);
 
             // OR keeps every style bit already set and adds only the tool-window bit.
