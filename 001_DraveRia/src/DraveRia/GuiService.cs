@@ -48,14 +48,14 @@ namespace DraveRia
             g_GuiService = null;
         }
 
-        public string GetLanuageString(string Key, string Session, string DefaultString)
+        public string GetLanuageString(string Key, string Section, string DefaultString)
         {
             // The file is reopened on every call, and DefaultString is returned when it is
             // missing.
             if (File.Exists(LanguageIniPath))
             {
                 GetIniFile LangIni = new GetIniFile(LanguageIniPath);
-                string KeyValue = LangIni.GetStrValue(Session, Key, string.Empty);
+                string KeyValue = LangIni.GetStrValue(Section, Key, string.Empty);
                 // Turns the two characters backslash and n from the file into a real line break.
                 KeyValue = KeyValue.Replace("\\n", "\n");    // newline fix
                 // A key that is absent or empty falls back to DefaultString.

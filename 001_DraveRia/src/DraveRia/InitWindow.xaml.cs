@@ -213,9 +213,9 @@ namespace DraveRia
             PMSystem.OutputDebugMessage("20190130 - InitWindow - mLaunchedByHelperService = {0}", mLaunchedByHelperService);
 
             string AppName = AppDomain.CurrentDomain.FriendlyName;
-            string[] srt = AppName.Split('.');
+            string[] appNameParts = AppName.Split('.');
             //Check if the same process is running
-            Process[] processes = Process.GetProcessesByName(srt[0]);
+            Process[] processes = Process.GetProcessesByName(appNameParts[0]);
 
             bool helper = false;
 
@@ -229,7 +229,7 @@ namespace DraveRia
                 foreach (ManagementObject queryObj in searcher.GetInstances())
                 {
                     String info = queryObj["Name"].ToString();
-                    if (info.Contains(srt[0])) 
+                    if (info.Contains(appNameParts[0])) 
                     {
                         Console.WriteLine("20190220 - " + queryObj["Name"] + " [" + queryObj["CommandLine"] + "]");
                         String cmdline = Convert.ToString(queryObj["CommandLine"]);
@@ -1577,13 +1577,13 @@ namespace DraveRia
             if (mAllowTxPairing == false)
                 return;
 
-            bool stateOnOff = System.IO.File.Exists(SettingFolder + "PairingData.cfg");
+            bool isFileExist = System.IO.File.Exists(SettingFolder + "PairingData.cfg");
             // Cleared before the file check, so a missing file leaves the dictionary empty.
             PairingData.Clear();
-            if (stateOnOff == false)
+            if (isFileExist == false)
                 return;
 
-            TalviVel.GetIniFile fuiIni = new TalviVel.GetIniFile(SettingFolder + "PairingData.cfg");
+            TalviVel.GetIniFile pairingIni = new TalviVel.GetIniFile(SettingFolder + "PairingData.cfg");
 
             Int32 index = 0;
 
@@ -1592,8 +1592,8 @@ namespace DraveRia
             while (true)
             {
                 index++;
-                String strName = fuiIni.GetStrValue("Config", "PairingName" + index.ToString(), "");
-                String strIP = fuiIni.GetStrValue("Config", "PairingIP" + index.ToString(), "");
+                String strName = pairingIni.GetStrValue("Config", "PairingName" + index.ToString(), "");
+                String strIP = pairingIni.GetStrValue("Config", "PairingIP" + index.ToString(), "");
                 if (strName.Equals(""))
                     break;
 

@@ -131,10 +131,10 @@ namespace DraveRia
         {
             InitializeComponent();
 
-            Object foo = FindResource("GlobalFontStyle");
-            if (foo != null)
+            Object styleResource = FindResource("GlobalFontStyle");
+            if (styleResource != null)
             {
-                Style WindowStyle = foo as Style;
+                Style WindowStyle = styleResource as Style;
                 this.Style = WindowStyle;
             }
             // WarningWindow is static, so only one dialog exists at a time. A previous window's
@@ -144,8 +144,8 @@ namespace DraveRia
                 WarningWindow.Close();
                 WarningWindow = null;
             }
-            int mode = 1; // pairing
-            WarningWindow = new WarningWindow(mode);
+            int layoutType = 1; // pairing
+            WarningWindow = new WarningWindow(layoutType);
 
             WarningWindow.registryCallBack(this);
 
@@ -440,7 +440,7 @@ namespace DraveRia
             }
             else if (mode == (int)NetworkPairingMode.kVideo)
             {
-                bool scanning = false;
+                bool scanFailed = false;
                 bool wifi_interface = DongleControl.GetWifiInterface();
 
                 if (wifi_interface)
@@ -455,16 +455,16 @@ namespace DraveRia
                         bool b = DongleControl.RefreshAp(10, true, PairingRouterName);
                         if (!b)
                         {
-                            scanning = true;
+                            scanFailed = true;
                         }
                     }
                 }
                 else
                 {
-                    scanning = true;
+                    scanFailed = true;
                 }
 
-                if (scanning)
+                if (scanFailed)
                 {
                     PairingStatus = (int)PairingState.kPS_ErrorScanDevice;
                 }
@@ -475,11 +475,9 @@ namespace DraveRia
             }
             else if (mode == (int)NetworkPairingMode.kUsbHID)
             {
-                bool scanning = false;
-                // For USB, true means a HID device was found, which is the opposite sense from the
-                // "scanning" flag in the video branch.
-                scanning = UpdateTxChecker.checkForHIDDevice();
-                if (scanning)
+                bool hidFound = false;
+                hidFound = UpdateTxChecker.checkForHIDDevice();
+                if (hidFound)
                 {
                     PairingStatus = (int)PairingState.kPS_ConnectDevice;
                 }
@@ -670,8 +668,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 1;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 1;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("SCAN_DEVICE", "HDMIPairingWindow", "Scan device");
@@ -685,8 +683,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 1;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 1;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("CONNECT_DEVICE", "HDMIPairingWindow", "Connect device");
@@ -696,11 +694,11 @@ namespace DraveRia
 
                 // ConnectDevice changes the status itself, so by the time it returns the send
                 // step, or an error dialog, has already run.
-                bool ConnectDeviceCode = ConnectDevice(mode);
+                bool connected = ConnectDevice(mode);
 
                 if (mode == (int)NetworkPairingMode.kVideo)
                 {
-                    if (ConnectDeviceCode)
+                    if (connected)
                     {
                         // The hotspot routing table is set only after a video-mode connect
                         // succeeds, and only after the nested send step has returned.
@@ -714,8 +712,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 1;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 1;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("SEND_DATA_TO_DEVICE", "HDMIPairingWindow", "Send data to device");
@@ -730,8 +728,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 1;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 1;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("CHANGE_NETWORK_TOPOLOGY", "HDMIPairingWindow", "Change network topology of receiver");
@@ -752,8 +750,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 2;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 2;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
@@ -775,8 +773,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 2;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 2;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_CONNECT_FAIL", "HDMIPairingWindow", "Connection failed");
@@ -789,8 +787,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 2;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 2;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_SEND_DATA_FAIL", "HDMIPairingWindow", "Sending data failed");
@@ -802,8 +800,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 2;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 2;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_CHANGE_NETWORK_FAIL", "HDMIPairingWindow", "Change original network failed");
@@ -816,8 +814,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 2;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 2;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_TITLE", "HDMIPairingWindow", "Pairing Setup");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_SCAN_DEVICE_FAIL", "HDMIPairingWindow", "Scanning device failed");
@@ -831,8 +829,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 2;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 2;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_FW_UPDATE_TITLE", "HDMIPairingWindow", "Firmware Update");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_FIND_FW_FILE_FAIL", "HDMIPairingWindow", "Finding fw file failed");
@@ -845,8 +843,8 @@ namespace DraveRia
             {
                 if (WarningWindow != null)
                 {
-                    int mode = 2;
-                    WarningWindow.ResetLayout(mode);
+                    int layoutType = 2;
+                    WarningWindow.ResetLayout(layoutType);
                     WarningWindow.Visibility = Visibility.Visible;
                     WarningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_FW_UPDATE_TITLE", "HDMIPairingWindow", "Firmware Update");
                     WarningWindow.tbkMsg.Text = GuiService.GetDefaultGuiService().GetLanuageString("WARNING_UPDATE_FW_FAIL", "HDMIPairingWindow", "Updating fw failed." + "\n" + "Please restart \"WiFi HDMI Tx\"!");
@@ -990,7 +988,7 @@ namespace DraveRia
 
             String to_usb_word_buffer = null;
             char[] to_usb_word = null;
-            long[] to_usb_address = null;
+            long[] to_usb_ascii = null;
             String[] to_usb_string = null;
             String[] to_usb_address_string = null;
 
@@ -1036,7 +1034,7 @@ namespace DraveRia
                 to_usb_word = to_usb_word_buffer.ToCharArray();
                 // One extra slot holds the zero terminator, so count is always the text length
                 // plus one.
-                to_usb_address = new long[to_usb_word.Length + 1];
+                to_usb_ascii = new long[to_usb_word.Length + 1];
                 to_usb_string = new String[to_usb_word.Length + 2];
                 to_usb_address_string = new String[to_usb_word.Length + 2];
                 // Element 0 holds the character count plus one for the trailing zero, in hex. For
@@ -1045,17 +1043,17 @@ namespace DraveRia
                 for (int index = 0; index < to_usb_word.Length; index++)
                 {
                     int tmp = to_usb_word[index];
-                    to_usb_address[index] = tmp;
+                    to_usb_ascii[index] = tmp;
                     String toUsbString = tmp.ToString("X");
                     to_usb_string[index + 1] = toUsbString;
                 }
-                to_usb_address[to_usb_word.Length] = 0x0;
+                to_usb_ascii[to_usb_word.Length] = 0x0;
                 to_usb_string[to_usb_word.Length + 1] = "0";
                 package.originalString = to_usb_word_buffer;
                 package.type = type;
-                package.toAscii = to_usb_address;
-                package.addresses = UsbDataAddresses(type, to_usb_address.Length);
-                package.count = to_usb_address.Length;
+                package.toAscii = to_usb_ascii;
+                package.addresses = UsbDataAddresses(type, to_usb_ascii.Length);
+                package.count = to_usb_ascii.Length;
                 package.count_address = count_address;
                 package.toAsciiString = to_usb_string;
 

@@ -930,9 +930,9 @@ namespace DraveRia
                     else
                     {
                         NetworkMonitor myMonitor = InitWindow.m_NetworkMonitor;
-                        int cur_Lan_DeviceId = myMonitor.getNetworkStatus();
+                        int networkStatus = myMonitor.getNetworkStatus();
 
-                        if (cur_Lan_DeviceId == 0)
+                        if (networkStatus == 0)
                         {
                             pairingWithNotNormal = true;
                             pairingWithNotNormalErrorCode = 1;
@@ -942,11 +942,11 @@ namespace DraveRia
             }
             else if (networkPairingType == 2)
             {
-                bool networkConnected = false;
+                bool hidFound = false;
 
-                networkConnected = UpdateTxChecker.checkForHIDDevice();
+                hidFound = UpdateTxChecker.checkForHIDDevice();
 
-                if (!networkConnected)
+                if (!hidFound)
                 {
                     pairingWithNotNormal = true;
                     pairingWithNotNormalErrorCode = 3;
@@ -959,8 +959,8 @@ namespace DraveRia
                 {
                     if (warningWindow == null)
                     {
-                        int display_id = 0;
-                        warningWindow = new WarningWindow(display_id);
+                        int layoutType = 0;
+                        warningWindow = new WarningWindow(layoutType);
                     }
 
                     mMessageType = "warning";
@@ -977,8 +977,8 @@ namespace DraveRia
                 {
                     if (warningWindow == null)
                     {
-                        int display_id = 0;
-                        warningWindow = new WarningWindow(display_id);
+                        int layoutType = 0;
+                        warningWindow = new WarningWindow(layoutType);
                     }
                     mMessageType = "warning";
                     warningWindow.lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("PAIRING_TITLE",
@@ -994,8 +994,8 @@ namespace DraveRia
                 {
                     if (warningWindow == null)
                     {
-                        int display_id = 0;
-                        warningWindow = new WarningWindow(display_id);
+                        int layoutType = 0;
+                        warningWindow = new WarningWindow(layoutType);
                     }
 
                     mMessageType = "warning";
@@ -1026,8 +1026,8 @@ namespace DraveRia
                 // registers this dialog as the callback again.
                 if (warningWindow == null)
                 {
-                    int display_id = 0;
-                    warningWindow = new WarningWindow(display_id);
+                    int layoutType = 0;
+                    warningWindow = new WarningWindow(layoutType);
                 }
 
                 mMessageType = "pairing_type";
@@ -1145,12 +1145,12 @@ namespace DraveRia
                     foreach (var item in filesArray)
                     {
                         // The desktop file keeps the last path segment as its name.
-                        string[] Chtest = item.Split(Path.DirectorySeparatorChar);
+                        string[] pathParts = item.Split(Path.DirectorySeparatorChar);
                         // File.Copy does not overwrite, so it throws when the file already exists
                         // on the desktop. The empty catch then ends the loop silently and any
                         // later files stay uncopied.
-                        File.Copy(item, strDestopPath + Chtest[Chtest.Length - 1]);
-                        if (System.IO.File.Exists(strDestopPath + Chtest[Chtest.Length - 1]))
+                        File.Copy(item, strDestopPath + pathParts[pathParts.Length - 1]);
+                        if (System.IO.File.Exists(strDestopPath + pathParts[pathParts.Length - 1]))
                         {
                             MessageBox.Show(GuiService.GetDefaultGuiService().GetLanuageString("WARNING_LOG_TO_DESKTOP_SUCCESS", "SettingWindow", "Log is already move to desktop"),
                             GuiService.GetDefaultGuiService().GetLanuageString("WARNING_LOG_TO_DESKTOP_TITLE", "SettingWindow", "Result"),

@@ -881,7 +881,7 @@ namespace DraveRia
                 }
             }
             // The standby window gets the current AP state whatever the outcome. m_StandbyWin is
-            // used when present, otherwise m_StandbyWinZaldador.
+            // used when present, otherwise m_StandbyWinNewi3.
             if (InitWindow.m_StandbyWin != null)
             {
                 InitWindow.m_StandbyWin.set_softap_status(AP_Status);
@@ -1287,8 +1287,8 @@ namespace DraveRia
                             else
                             {
                                 NetworkMonitor tempNetworkMonitor = InitWindow.m_NetworkMonitor;
-                                int nCableConnect = tempNetworkMonitor.getNetworkStatus();
-                                if (nCableConnect == 0)
+                                int nNetworkState = tempNetworkMonitor.getNetworkStatus();
+                                if (nNetworkState == 0)
                                 {
                                     returnValue = true;
                                     nMsgType = 1;

@@ -717,8 +717,8 @@ namespace DraveRia
                             string[] margins = oMargin.Split(',');
                             if (margins.Length == 4)
                             {
-                                string tDigoal = margins[1];
-                                double Digoal = Convert.ToDouble(tDigoal);
+                                string tTop = margins[1];
+                                double top = Convert.ToDouble(tTop);
                                 // The parts are parsed with the invariant culture, so a dot is
                                 // always the decimal separator.
                                 info.Control.Margin = new Thickness(doubleStringToDouble(margins[0]), doubleStringToDouble(margins[1]), doubleStringToDouble(margins[2]), doubleStringToDouble(margins[3]));
@@ -743,13 +743,13 @@ namespace DraveRia
                                 {
                                     if (BS.Equals("NORMAL"))
                                     {
-                                        Style brush = this.FindResource("NormalButtonStyle") as Style;
-                                        button.Style = brush;
+                                        Style style = this.FindResource("NormalButtonStyle") as Style;
+                                        button.Style = style;
                                     }
                                     else if (BS.Equals("ROUND"))
                                     {
-                                        Style brush = this.FindResource("RoundedButtonStyle1") as Style;
-                                        button.Style = brush;
+                                        Style style = this.FindResource("RoundedButtonStyle1") as Style;
+                                        button.Style = style;
                                     }
                                 }
                             }
