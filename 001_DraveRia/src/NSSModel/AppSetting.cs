@@ -15,31 +15,31 @@ namespace NSSModel
         /// Handlers receive the sender and the values before and after the change.
         /// </summary>
         public delegate void ResolutionIndexChangedEventHandler(Object Sender, int oldValue, int newValue);
-        private ResolutionIndexChangedEventHandler cb;
+        private ResolutionIndexChangedEventHandler m_ResolutionIndexChanged;
 
         public delegate void ResolutionTypeChangedEventHandler(Object Sender, int oldValue, int newValue);
-        private ResolutionTypeChangedEventHandler cc;
+        private ResolutionTypeChangedEventHandler m_ResolutionTypeChanged;
 
         public delegate void AspectRatioChangedEventHandler(Object Sender, int oldValue, int newValue);
-        private AspectRatioChangedEventHandler cd;
+        private AspectRatioChangedEventHandler m_AspectRatioChanged;
 
         public delegate void AutoRatioChangedEventHandler(Object Sender, bool oldValue, bool newValue);
-        private AutoRatioChangedEventHandler ce;
+        private AutoRatioChangedEventHandler m_AutoRatioChanged;
 
         public delegate void AutoAdjChangedEventHandler(Object Sender, bool oldValue, bool newValue);
-        private AutoAdjChangedEventHandler cf;
+        private AutoAdjChangedEventHandler m_AutoAdjChanged;
 
         public delegate void AutoSaveChangedEventHandler(Object Sender, bool oldValue, bool newValue);
-        private AutoSaveChangedEventHandler cg;
+        private AutoSaveChangedEventHandler m_AutoSaveChanged;
 
         public delegate void NetworkPairingModeChangedEventHandler(Object Sender, int oldValue, int newValue);
-        private NetworkPairingModeChangedEventHandler ch;
+        private NetworkPairingModeChangedEventHandler m_NetworkPairingModeChanged;
 
         public delegate void OverwriteEnableChangedEventHandler(Object Sender, bool oldValue, bool newValue);
-        private OverwriteEnableChangedEventHandler ci;
+        private OverwriteEnableChangedEventHandler m_OverwriteEnableChanged;
 
         public delegate void MaxConcurrentPresenterChangedEventHandler(Object Sender, int oldValue, int newValue);
-        private MaxConcurrentPresenterChangedEventHandler cj;
+        private MaxConcurrentPresenterChangedEventHandler m_MaxConcurrentPresenterChanged;
 
         public enum kResolutionType
         {
@@ -653,9 +653,9 @@ namespace NSSModel
                 int oldvalue = m_ResolutionIndex;
                 m_ResolutionIndex = value;
 
-                if (cb != null)
+                if (m_ResolutionIndexChanged != null)
                 {
-                    cb(this, oldvalue, value);
+                    m_ResolutionIndexChanged(this, oldvalue, value);
                 }
             }
         }
@@ -669,14 +669,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    cb += value;
+                    m_ResolutionIndexChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cb -= value;
+                    m_ResolutionIndexChanged -= value;
                 }
             }
         }
@@ -698,9 +698,9 @@ namespace NSSModel
                 int oldvalue = m_ResolutionType;
                 m_ResolutionType = value;
 
-                if (cc != null)
+                if (m_ResolutionTypeChanged != null)
                 {
-                    cc(this, oldvalue, value);
+                    m_ResolutionTypeChanged(this, oldvalue, value);
                 }
             }
         }
@@ -710,14 +710,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    cc += value;
+                    m_ResolutionTypeChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cc -= value;
+                    m_ResolutionTypeChanged -= value;
                 }
             }
         }
@@ -738,9 +738,9 @@ namespace NSSModel
                 int oldvalue = m_AspectRation;
                 m_AspectRation = value;
 
-                if (cd != null)
+                if (m_AspectRatioChanged != null)
                 {
-                    cd(this, oldvalue, value);
+                    m_AspectRatioChanged(this, oldvalue, value);
                 }
             }
         }
@@ -750,14 +750,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    cd += value;
+                    m_AspectRatioChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cd -= value;
+                    m_AspectRatioChanged -= value;
                 }
             }
         }
@@ -774,9 +774,9 @@ namespace NSSModel
                 bool oldvalue = m_bAutoRatio;
                 m_bAutoRatio = value;
 
-                if (ce != null)
+                if (m_AutoRatioChanged != null)
                 {
-                    ce(this, oldvalue, value);
+                    m_AutoRatioChanged(this, oldvalue, value);
                 }
             }
             get
@@ -791,14 +791,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    ce += value;
+                    m_AutoRatioChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    ce -= value;
+                    m_AutoRatioChanged -= value;
                 }
             }
         }
@@ -815,9 +815,9 @@ namespace NSSModel
                 bool oldvalue = m_bAutoAdj;
                 m_bAutoAdj = value;
 
-                if (cf != null)
+                if (m_AutoAdjChanged != null)
                 {
-                    cf(this, oldvalue, value);
+                    m_AutoAdjChanged(this, oldvalue, value);
                 }
             }
             get
@@ -832,14 +832,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    cf += value;
+                    m_AutoAdjChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cf -= value;
+                    m_AutoAdjChanged -= value;
                 }
             }
         }
@@ -860,9 +860,9 @@ namespace NSSModel
                 bool oldvalue = m_bAutoSave;
                 m_bAutoSave = value;
 
-                if (cg != null)
+                if (m_AutoSaveChanged != null)
                 {
-                    cg(this, oldvalue, value);
+                    m_AutoSaveChanged(this, oldvalue, value);
                 }
             }
             get
@@ -877,14 +877,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    cg += value;
+                    m_AutoSaveChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cg -= value;
+                    m_AutoSaveChanged -= value;
                 }
             }
         }
@@ -905,9 +905,9 @@ namespace NSSModel
                 int oldvalue = m_bNetworkPairingMode;
                 m_bNetworkPairingMode = value;
 
-                if (ch != null)
+                if (m_NetworkPairingModeChanged != null)
                 {
-                    ch(this, oldvalue, value);
+                    m_NetworkPairingModeChanged(this, oldvalue, value);
                 }
             }
         }
@@ -918,14 +918,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    ch += value;
+                    m_NetworkPairingModeChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    ch -= value;
+                    m_NetworkPairingModeChanged -= value;
                 }
             }
         }
@@ -949,9 +949,9 @@ namespace NSSModel
 
                 bool oldValue = m_bOverwriteEnable;
                 m_bOverwriteEnable = value;
-                if (ci != null)
+                if (m_OverwriteEnableChanged != null)
                 {
-                    ci(this, oldValue, value);
+                    m_OverwriteEnableChanged(this, oldValue, value);
                 }
             }
         }
@@ -962,14 +962,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    ci += value;
+                    m_OverwriteEnableChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    ci -= value;
+                    m_OverwriteEnableChanged -= value;
                 }
             }
         }
@@ -990,9 +990,9 @@ namespace NSSModel
                 int oldvalue = m_MaxConcurrentPresenter;
                 m_MaxConcurrentPresenter = value;
 
-                if (cj != null)
+                if (m_MaxConcurrentPresenterChanged != null)
                 {
-                    cj(this, oldvalue, value);
+                    m_MaxConcurrentPresenterChanged(this, oldvalue, value);
                 }
             }
         }
@@ -1003,14 +1003,14 @@ namespace NSSModel
             {
                 lock (this)
                 {
-                    cj += value;
+                    m_MaxConcurrentPresenterChanged += value;
                 }
             }
             remove
             {
                 lock (this)
                 {
-                    cj -= value;
+                    m_MaxConcurrentPresenterChanged -= value;
                 }
             }
         }

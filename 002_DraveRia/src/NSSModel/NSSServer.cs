@@ -117,17 +117,17 @@ namespace NSSModel
         public delegate void ConnectStatusChangedEventHandler(Object Sender, int oldValue, int newValue);
 
         //connection status event handler
-        private ConnectStatusChangedEventHandler cb;
+        private ConnectStatusChangedEventHandler m_ConnectStatusChanged;
 
         //feature control status
-        private FeatureStatusChangedEventHandler cc;
+        private FeatureStatusChangedEventHandler m_FeatureStatusChanged;
 
         /// <summary>
         /// Represents the NSSModel Contorl Mode changed event delegate
         /// </summary>
         public delegate void ControlModeChangedEventHandler(Object sender, int oldValue, int newValue);
         //feature control mode status
-        private ControlModeChangedEventHandler cd;
+        private ControlModeChangedEventHandler m_ControlModeChanged;
 
         /// <summary>
         /// Represents the NSSModel Joiners changed event delegate
@@ -136,13 +136,13 @@ namespace NSSModel
         /// <summary>
         /// Represents the Joiners List changed event.
         /// </summary>
-        private JoinersChangedEventHandler ce;
+        private JoinersChangedEventHandler m_JoinersChanged;
 
         /// <summary>
         /// Represents the IncomingFeature event
         /// </summary>
-        private FeatureIncomingEventHandler cf;
-        private FeatureIncomingEventHandler cg;
+        private FeatureIncomingEventHandler m_FeatureIncoming;
+        private FeatureIncomingEventHandler m_JoinerFeatureIncoming;
 
         //for the model internal use
         //
@@ -174,9 +174,9 @@ namespace NSSModel
                     int oldValue = m_CurrentControlMode;
                     m_CurrentControlMode = value;
                     // The handler is invoked synchronously on whichever thread sets the property.
-                    if (cd != null)
+                    if (m_ControlModeChanged != null)
                     {
-                        cd(this, oldValue, value);
+                        m_ControlModeChanged(this, oldValue, value);
                     }
                 }
             }
@@ -313,8 +313,8 @@ namespace NSSModel
                 } else {
                     int oldValue = m_ConnectStatus;
                     m_ConnectStatus = value; 
-                    if (cb != null) {
-                       cb(this, oldValue, value);
+                    if (m_ConnectStatusChanged != null) {
+                       m_ConnectStatusChanged(this, oldValue, value);
                     }
                 }
             }
@@ -334,8 +334,8 @@ namespace NSSModel
                 } else {
                     int oldValue = m_FeatureStatue;
                     m_FeatureStatue = value;
-                    if (cc != null) {
-                        cc(this, oldValue, value);
+                    if (m_FeatureStatusChanged != null) {
+                        m_FeatureStatusChanged(this, oldValue, value);
                     }
                 }
             }
@@ -363,23 +363,23 @@ namespace NSSModel
             add
             {
                 ConnectStatusChangedEventHandler handler1;
-                ConnectStatusChangedEventHandler handler2 = this.cb;
+                ConnectStatusChangedEventHandler handler2 = this.m_ConnectStatusChanged;
                 do
                 {
                     handler1 = handler2;
                     ConnectStatusChangedEventHandler handler3 = (ConnectStatusChangedEventHandler)Delegate.Combine(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<ConnectStatusChangedEventHandler>(ref this.cb, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<ConnectStatusChangedEventHandler>(ref this.m_ConnectStatusChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
             remove
             {
                 ConnectStatusChangedEventHandler handler1;
-                ConnectStatusChangedEventHandler handler2 = this.cb;
+                ConnectStatusChangedEventHandler handler2 = this.m_ConnectStatusChanged;
                 do
                 {
                     handler1 = handler2;
                     ConnectStatusChangedEventHandler handler3 = (ConnectStatusChangedEventHandler)Delegate.Remove(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<ConnectStatusChangedEventHandler>(ref this.cb, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<ConnectStatusChangedEventHandler>(ref this.m_ConnectStatusChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
         }
@@ -395,23 +395,23 @@ namespace NSSModel
             add
             {
                 FeatureStatusChangedEventHandler handler1;
-                FeatureStatusChangedEventHandler handler2 = this.cc;
+                FeatureStatusChangedEventHandler handler2 = this.m_FeatureStatusChanged;
                 do
                 {
                     handler1 = handler2;
                     FeatureStatusChangedEventHandler handler3 = (FeatureStatusChangedEventHandler)Delegate.Combine(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureStatusChangedEventHandler>(ref this.cc, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureStatusChangedEventHandler>(ref this.m_FeatureStatusChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
             remove
             {
                 FeatureStatusChangedEventHandler handler1;
-                FeatureStatusChangedEventHandler handler2 = this.cc;
+                FeatureStatusChangedEventHandler handler2 = this.m_FeatureStatusChanged;
                 do
                 {
                     handler1 = handler2;
                     FeatureStatusChangedEventHandler handler3 = (FeatureStatusChangedEventHandler)Delegate.Remove(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureStatusChangedEventHandler>(ref this.cc, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureStatusChangedEventHandler>(ref this.m_FeatureStatusChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
         }
@@ -427,23 +427,23 @@ namespace NSSModel
             add
             {
                 ControlModeChangedEventHandler handler1;
-                ControlModeChangedEventHandler handler2 = this.cd;
+                ControlModeChangedEventHandler handler2 = this.m_ControlModeChanged;
                 do
                 {
                     handler1 = handler2;
                     ControlModeChangedEventHandler handler3 = (ControlModeChangedEventHandler)Delegate.Combine(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<ControlModeChangedEventHandler>(ref this.cd, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<ControlModeChangedEventHandler>(ref this.m_ControlModeChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
             remove
             {
                 ControlModeChangedEventHandler handler1;
-                ControlModeChangedEventHandler handler2 = this.cd;
+                ControlModeChangedEventHandler handler2 = this.m_ControlModeChanged;
                 do
                 {
                     handler1 = handler2;
                     ControlModeChangedEventHandler handler3 = (ControlModeChangedEventHandler)Delegate.Remove(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<ControlModeChangedEventHandler>(ref this.cd, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<ControlModeChangedEventHandler>(ref this.m_ControlModeChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
         }
@@ -455,23 +455,23 @@ namespace NSSModel
             add
             {
                 JoinersChangedEventHandler handler1;
-                JoinersChangedEventHandler handler2 = this.ce;
+                JoinersChangedEventHandler handler2 = this.m_JoinersChanged;
                 do
                 {
                     handler1 = handler2;
                     JoinersChangedEventHandler handler3 = (JoinersChangedEventHandler)Delegate.Combine(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<JoinersChangedEventHandler>(ref this.ce, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<JoinersChangedEventHandler>(ref this.m_JoinersChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
             remove
             {
                 JoinersChangedEventHandler handler1;
-                JoinersChangedEventHandler handler2 = this.ce;
+                JoinersChangedEventHandler handler2 = this.m_JoinersChanged;
                 do
                 {
                     handler1 = handler2;
                     JoinersChangedEventHandler handler3 = (JoinersChangedEventHandler)Delegate.Remove(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<JoinersChangedEventHandler>(ref this.ce, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<JoinersChangedEventHandler>(ref this.m_JoinersChanged, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
         }
@@ -483,23 +483,23 @@ namespace NSSModel
             add
             {
                 FeatureIncomingEventHandler handler1;
-                FeatureIncomingEventHandler handler2 = this.cf;
+                FeatureIncomingEventHandler handler2 = this.m_FeatureIncoming;
                 do
                 {
                     handler1 = handler2;
                     FeatureIncomingEventHandler handler3 = (FeatureIncomingEventHandler)Delegate.Combine(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.cf, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.m_FeatureIncoming, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
             remove
             {
                 FeatureIncomingEventHandler handler1;
-                FeatureIncomingEventHandler handler2 = this.cf;
+                FeatureIncomingEventHandler handler2 = this.m_FeatureIncoming;
                 do
                 {
                     handler1 = handler2;
                     FeatureIncomingEventHandler handler3 = (FeatureIncomingEventHandler)Delegate.Remove(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.cf, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.m_FeatureIncoming, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
         }
@@ -511,23 +511,23 @@ namespace NSSModel
             add
             {
                 FeatureIncomingEventHandler handler1;
-                FeatureIncomingEventHandler handler2 = this.cg;
+                FeatureIncomingEventHandler handler2 = this.m_JoinerFeatureIncoming;
                 do
                 {
                     handler1 = handler2;
                     FeatureIncomingEventHandler handler3 = (FeatureIncomingEventHandler)Delegate.Combine(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.cg, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.m_JoinerFeatureIncoming, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
             remove
             {
                 FeatureIncomingEventHandler handler1;
-                FeatureIncomingEventHandler handler2 = this.cg;
+                FeatureIncomingEventHandler handler2 = this.m_JoinerFeatureIncoming;
                 do
                 {
                     handler1 = handler2;
                     FeatureIncomingEventHandler handler3 = (FeatureIncomingEventHandler)Delegate.Remove(handler1, value);
-                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.cg, handler3, handler1);
+                    handler2 = System.Threading.Interlocked.CompareExchange<FeatureIncomingEventHandler>(ref this.m_JoinerFeatureIncoming, handler3, handler1);
                 } while ((object)handler2 != (object)handler1);
             }
         }
@@ -1619,8 +1619,8 @@ namespace NSSModel
 			    if(m_CurrentFeature == null)
 			    {
                     NSSFeature tmpFeature=null;
-                    if (cf != null) {
-                        cf(this, NSSFeature.TranslateFeatureName(FeatureName), ref tmpFeature);
+                    if (m_FeatureIncoming != null) {
+                        m_FeatureIncoming(this, NSSFeature.TranslateFeatureName(FeatureName), ref tmpFeature);
                     }
 
 				    if(tmpFeature == null) {
@@ -1760,8 +1760,8 @@ namespace NSSModel
 
             // JoinersChanged is raised once per command with every joiner that changed, and never
             // for an empty change.
-            if (changedList.Count > 0 && this.ce != null) {
-                this.ce(this, (int)NSSModel.JoinerList.kJoinerList_Joined, changedList);
+            if (changedList.Count > 0 && this.m_JoinersChanged != null) {
+                this.m_JoinersChanged(this, (int)NSSModel.JoinerList.kJoinerList_Joined, changedList);
             }
 	    }
 
@@ -1786,9 +1786,9 @@ namespace NSSModel
                 m_Joiners.Remove(joinerId);
             }
 
-            if (changedList.Count > 0 && this.ce != null) {
+            if (changedList.Count > 0 && this.m_JoinersChanged != null) {
                 //Send the event about the joiners changed.
-                this.ce(this, (int)NSSModel.JoinerList.kJoinerList_Leaved, changedList);
+                this.m_JoinersChanged(this, (int)NSSModel.JoinerList.kJoinerList_Leaved, changedList);
             }
 
 	    }
@@ -1857,9 +1857,9 @@ namespace NSSModel
         {
             // Forwards a joiner's request for a feature to JoinerFeatureIncoming subscribers,
             // passing the joiner as sender. A subscriber may fill in bindingFeature.
-            if (this.cg != null)
+            if (this.m_JoinerFeatureIncoming != null)
             {
-                this.cg(Sender, id, ref bindingFeature);
+                this.m_JoinerFeatureIncoming(Sender, id, ref bindingFeature);
             }
         }
 
