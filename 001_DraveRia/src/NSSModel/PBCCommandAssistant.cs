@@ -75,21 +75,21 @@ namespace NSSModel
 
             m_WorkingResult = ResultOk;
 
-            PeerMedia.PBCReturnHandler CallBack = null;
+            PeerMedia.PBCReturnHandler ReturnHandler = null;
 
             if (bWait)
             {
-                CallBack = OnCmdReturn_NotifyTarget_Signal;
+                ReturnHandler = OnCmdReturn_NotifyTarget_Signal;
                 m_CMDReturnEvent.Reset();
             }
             else
             {
                 // Even without a wait, a handler is attached so the caller's callback still runs
                 // when the answer comes.
-                CallBack = OnCmdReturn_NotifyTarget;
+                ReturnHandler = OnCmdReturn_NotifyTarget;
             }
 
-            bool result = Target.IssueCommand2Peer(Command, Argument, CallBack, ExchangeID, Callback);
+            bool result = Target.IssueCommand2Peer(Command, Argument, ReturnHandler, ExchangeID, Callback);
 
             if (result == false)
             {

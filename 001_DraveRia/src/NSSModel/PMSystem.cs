@@ -85,13 +85,13 @@ namespace NSSModel
 
         /// <summary>
         /// Forwards every known scan status to the observer. Only the progress statuses, where
-        /// bUpdate is false, carry a device record to unpack. Unknown statuses return before the
+        /// bNoRecord is false, carry a device record to unpack. Unknown statuses return before the
         /// observer is notified.
         /// </summary>
         private void OnBelongingsScanReport(Dictionary<String, Object> theData)
         {
             int status = (int)theData["Status"];
-            Boolean bUpdate = true;
+            Boolean bNoRecord = true;
             switch (status)
             {
                 case (int)BelongingsScanStatus.Start:
@@ -101,7 +101,7 @@ namespace NSSModel
                     }
                 case (int)BelongingsScanStatus.Progress:
                     {
-                        bUpdate = false;
+                        bNoRecord = false;
                         break;
                     }
                 case (int)BelongingsScanStatus.Stop:
@@ -117,7 +117,7 @@ namespace NSSModel
                 case (int)BelongingsScanStatus.ProbeDomainInprogress:
                     {
                         Console.WriteLine("Domain probing Inprogress");
-                        bUpdate = false;
+                        bNoRecord = false;
                         break;
                     }
                 case (int)BelongingsScanStatus.ProbeDomainStop:
@@ -136,7 +136,7 @@ namespace NSSModel
 
             // Non-progress statuses carry no record fields, so reading the keys below would throw
             // for them.
-            if (bUpdate == true)
+            if (bNoRecord == true)
             {
                 return;
             }

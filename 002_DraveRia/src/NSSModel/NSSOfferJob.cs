@@ -175,10 +175,10 @@ namespace NSSModel
                 {
                     DisplayID = Convert.ToUInt32(JobParameters["DisplayID"]);
                 }
-                bool displayType = false;           
+                bool bNewLayout = false;           
                 // A null view means no screen area was free for the requested mode, reported as
                 // PM_TVUNSUPPORT.
-                NSInformViewInformManaged iv = m_Service.Get_AcquireNewDisplayView2(DisplayMode, (int)DisplayID, ref displayType);
+                NSInformViewInformManaged iv = m_Service.Get_AcquireNewDisplayView2(DisplayMode, (int)DisplayID, ref bNewLayout);
                 if (null == iv)
                 {
                     PMSystem.OutputDebugMessage("Enable auto layout failed!!!");

@@ -178,7 +178,7 @@ namespace NSSModel
 
         public bool Init(string logPath)
         {
-            bool bError = true;
+            bool bSuccess = true;
             PMSystem PMSystem = PMSystem.GetDefaultPMSystem();
             if(PMSystem == null)
             {
@@ -235,10 +235,10 @@ namespace NSSModel
                 localcmdMgr.AddCommandHandler("RequestClosingPassCodeWindow", this.OnClosingPassCodeWindow);
             }
 
-            bError = PMJobRunnerManaged.CreateJobRunnerManaged(ref m_JobRunner);
-            if(bError == true)
+            bSuccess = PMJobRunnerManaged.CreateJobRunnerManaged(ref m_JobRunner);
+            if(bSuccess == true)
             {
-                bError = m_JobRunner.Init(localcmdMgr);
+                bSuccess = m_JobRunner.Init(localcmdMgr);
                 m_JobRunner.AddNewJob("NS_CMD_Transfer");
                 m_JobRunner.AddNewJob("NSS_CMD_StopFeature");
                 m_JobRunner.AddNewJob("NSS_CMD_SuspendFeature");
@@ -246,7 +246,7 @@ namespace NSSModel
 
                 m_JobRunner.SetJobDelegate(this);
               
-                bError = PMSystem.m_PMPlayer.StartService();
+                bSuccess = PMSystem.m_PMPlayer.StartService();
                 m_FeatureStatusChangedHandler = new FeatureStatusChangedEventHandler(MirrorStatusChanged);
 
                 OperationManagerManaged opMgr = OperationManagerManaged.defaultOperationManager();
@@ -257,7 +257,7 @@ namespace NSSModel
             }
 
             g_NSSService = this;
-            return bError;
+            return bSuccess;
         }
 
         public bool SetStandbyWindow(IStandbyWindow win)
@@ -793,8 +793,8 @@ namespace NSSModel
                 Window OverlayWnd = Application.Current.Windows.OfType<Window>().SingleOrDefault(x => x.Name == "Overlay");
                 OverlayWnd.WindowState = WindowState.Maximized;
                 OverlayWnd.Show();
-                IntPtr hwndAirBrowser = new WindowInteropHelper(OverlayWnd).Handle;
-                SwitchToThisWindow(hwndAirBrowser, true);
+                IntPtr hwndOverlay = new WindowInteropHelper(OverlayWnd).Handle;
+                SwitchToThisWindow(hwndOverlay, true);
                 #endregion switch windows
             }
 
@@ -974,9 +974,7 @@ namespace NSSModel
             if (this.m_WorkingAcquireDisplayViewError >= (int)NSS_ERRORCODE.NSS_OK && InData.ContainsKey("ViewHandle"))
             {
                 /* On Windows, the ViewHandle is a HWND which is the same as int */
-                IntPtr unsignedViewHandle = (IntPtr)InData["ViewHandle"];
-                IntPtr viewHandle = new IntPtr(unsignedViewHandle.ToInt64());
-                m_WorkingViewHandle = viewHandle;
+                m_WorkingViewHandle = (IntPtr)InData["ViewHandle"];
             }
 
             this.m_AcquireDisplayViewEvent.Set();
@@ -1020,9 +1018,7 @@ namespace NSSModel
                     && InData.ContainsKey("ViewHandle"))
                 {
                     /* On Windows, the ViewHandle is a HWND which is the same as int */
-                    IntPtr unsignedViewHandle = (IntPtr)InData["ViewHandle"];
-                    IntPtr viewHandle = new IntPtr(unsignedViewHandle.ToInt64());
-                    this.m_WorkingViewHandle = viewHandle;
+                    this.m_WorkingViewHandle = (IntPtr)InData["ViewHandle"];
                 }
 
                 this.m_AcquireDisplayViewEvent.Set();
@@ -2186,8 +2182,8 @@ namespace NSSModel
                 if (this.m_Presenters.Count == 1)
                 {
                     KeyValuePair<string, Object> entry = this.m_Presenters.First();
-                    NSSHostJoiner glowingHost = (NSSHostJoiner)entry.Value;
-                    this.ResumeSound(glowingHost);
+                    NSSHostJoiner remainingPresenter = (NSSHostJoiner)entry.Value;
+                    this.ResumeSound(remainingPresenter);
                 }
                 else
                     if (this.m_Presenters.Count > 1)
@@ -2662,7 +2658,7 @@ namespace NSSModel
 
             if (!InitWindow.mAllowTxPairing) return;
             
-            PMPBCManaged joiner = null;
+            PMPBCManaged joinerPBC = null;
 
             foreach (var entry in Joiners)
             {
@@ -2671,16 +2667,16 @@ namespace NSSModel
 
                 if (name.Equals(InitWindow.mActivateJoinerID))
                 {
-                    joiner = PMConferenceHostManaged.defaultConferenceHost().GetJoinerPBC(name);
+                    joinerPBC = PMConferenceHostManaged.defaultConferenceHost().GetJoinerPBC(name);
                     break;
                 }
             }
 
-            if (joiner != null)
+            if (joinerPBC != null)
             {
                 Dictionary<string, Object> results = new Dictionary<string, Object>();
                 results["ErrorCode"] = permited;
-                joiner.IssueCommand2Peer("ReceiverPermitMirroring", results, null, 0);
+                joinerPBC.IssueCommand2Peer("ReceiverPermitMirroring", results, null, 0);
             }
 
             InitWindow.mActivateJoinerID = null;
@@ -2711,8 +2707,8 @@ namespace NSSModel
 
         private void OnGetAudioMute(Dictionary<string, Object> InData, Dictionary<string, Object> OutData)
         {
-            bool offMute = SoundUtils.GetMute();
-            if (offMute)
+            bool bMute = SoundUtils.GetMute();
+            if (bMute)
             {
                 OutData.Add("Mute", 1);
             }
@@ -2738,8 +2734,8 @@ namespace NSSModel
 
         private void OnGetPlayerAttributes(Dictionary<string, Object> InData, Dictionary<string, Object> OutData)
         {
-            bool offMute = SoundUtils.GetMute();
-            if (offMute)
+            bool bMute = SoundUtils.GetMute();
+            if (bMute)
             {
                 OutData.Add("Mute", 1);
             }
