@@ -13,7 +13,7 @@ namespace DraveRia
     /// </summary>
     public class CTCConfigReader : IDisposable
     {
-        private Dictionary<string, Dictionary<string, object>> m_Sessions = new Dictionary<string, Dictionary<string, object>>();
+        private Dictionary<string, Dictionary<string, object>> m_Sections = new Dictionary<string, Dictionary<string, object>>();
 
         public CTCConfigReader()
         {
@@ -27,7 +27,7 @@ namespace DraveRia
             if (!File.Exists(path))
                 return false;
 
-            Dictionary<string, object> session = null;
+            Dictionary<string, object> section = null;
             foreach (string rawLine in File.ReadAllLines(path))
             {
                 string line = rawLine.Trim();
@@ -37,19 +37,19 @@ namespace DraveRia
                 if (line.StartsWith("[") && line.EndsWith("]"))
                 {
                     string name = line.Substring(1, line.Length - 2).Trim();
-                    if (!m_Sessions.TryGetValue(name, out session))
+                    if (!m_Sections.TryGetValue(name, out section))
                     {
-                        session = new Dictionary<string, object>();
-                        m_Sessions.Add(name, session);
+                        section = new Dictionary<string, object>();
+                        m_Sections.Add(name, section);
                     }
                     continue;
                 }
 
                 int equal = line.IndexOf('=');
-                if (session == null || equal <= 0)
+                if (section == null || equal <= 0)
                     continue;
 
-                session[line.Substring(0, equal).Trim()] = line.Substring(equal + 1).Trim();
+                section[line.Substring(0, equal).Trim()] = line.Substring(equal + 1).Trim();
             }
             return true;
         }
@@ -61,7 +61,7 @@ namespace DraveRia
         public bool GetSession(string section, Dictionary<string, object> session)
         {
             Dictionary<string, object> found;
-            if (!m_Sessions.TryGetValue(section, out found))
+            if (!m_Sections.TryGetValue(section, out found))
                 return false;
 
             foreach (KeyValuePair<string, object> pair in found)
@@ -72,19 +72,19 @@ namespace DraveRia
         public bool isAttributeExist(string section, string key)
         {
             Dictionary<string, object> found;
-            return m_Sessions.TryGetValue(section, out found) && found.ContainsKey(key);
+            return m_Sections.TryGetValue(section, out found) && found.ContainsKey(key);
         }
 
         public string stringValueForAttribute(string section, string key, string defaultValue)
         {
             if (!isAttributeExist(section, key))
                 return defaultValue;
-            return (string)m_Sessions[section][key];
+            return (string)m_Sections[section][key];
         }
 
         public void Dispose()
         {
-            m_Sessions.Clear();
+            m_Sections.Clear();
         }
     }
 }

@@ -551,11 +551,11 @@ namespace DraveRia
         /// </summary>
         private void imClose_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            NSInformWallManagerManaged m_WallManager = m_Service.m_InformWallManager;
+            NSInformWallManagerManaged wallManager = m_Service.m_InformWallManager;
             int iRet;
             if (m_FullViewInfo != null)
             {
-                iRet = m_WallManager.LeaveFullViewMode();
+                iRet = wallManager.LeaveFullViewMode();
                 // The local full-view state and the sound change only when the wall manager
                 // reports success with 0, so the two stay in step.
                 if (iRet == 0)
@@ -569,12 +569,12 @@ namespace DraveRia
             NSInformViewInformManaged theInfo = m_dicViewBorders[m_BorderClose];
             if (testViewEnable)
             {
-                m_WallManager.EnableView(theInfo.ID, false);
+                wallManager.EnableView(theInfo.ID, false);
                 testViewEnable = false;
             }
             else
             {
-                m_WallManager.EnableView(theInfo.ID, true);
+                wallManager.EnableView(theInfo.ID, true);
                 testViewEnable = true;
             }
             imClose.Visibility = Visibility.Hidden;
@@ -587,7 +587,7 @@ namespace DraveRia
         /// </summary>
         private void imBorderLeaveFullView_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            NSInformWallManagerManaged m_WallManager = m_Service.m_InformWallManager;
+            NSInformWallManagerManaged wallManager = m_Service.m_InformWallManager;
             Image imBorderLeaveFlVw = (Image)sender;
             imBorderLeaveFlVw.Visibility = Visibility.Hidden;
             // Setting the timer to null here also marks the bottom hot zone as inactive.
@@ -600,7 +600,7 @@ namespace DraveRia
             int iRet;
             if (m_FullViewInfo != null)
             {
-                iRet = m_WallManager.LeaveFullViewMode();
+                iRet = wallManager.LeaveFullViewMode();
                 if (iRet == 0)
                 {
                     m_FullViewInfo = null;
@@ -710,10 +710,10 @@ namespace DraveRia
                 if (m_FullViewInfo != null)
                     return;
 
-                NSInformWallManagerManaged m_WallManager = m_Service.m_InformWallManager;
+                NSInformWallManagerManaged wallManager = m_Service.m_InformWallManager;
 
                 // Full-view state and sound follow only a 0 return, the same as in the leave path.
-                int iRet = m_WallManager.EnterFullViewMode(theInfo.ID);
+                int iRet = wallManager.EnterFullViewMode(theInfo.ID);
                 if (iRet == 0)
                 {
                     m_FullViewInfo = theInfo;
@@ -754,9 +754,9 @@ namespace DraveRia
                 }
                 if (theInfo != null)
                 {
-                    NSInformWallManagerManaged m_WallManager = m_Service.m_InformWallManager;
+                    NSInformWallManagerManaged wallManager = m_Service.m_InformWallManager;
 
-                    int iRet = m_WallManager.EnterFullViewMode(theInfo.ID);
+                    int iRet = wallManager.EnterFullViewMode(theInfo.ID);
                     if (iRet == 0)
                     {
                         m_FullViewInfo = theInfo;
@@ -777,12 +777,12 @@ namespace DraveRia
         {
             this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
             {
-                NSInformWallManagerManaged m_WallManager = m_Service.m_InformWallManager;
+                NSInformWallManagerManaged wallManager = m_Service.m_InformWallManager;
                 int iRet;
 
                 if (m_FullViewInfo != null)
                 {
-                    iRet = m_WallManager.LeaveFullViewMode();
+                    iRet = wallManager.LeaveFullViewMode();
                     if (iRet == 0)
                     {
                         m_FullViewInfo = null;
@@ -907,12 +907,12 @@ namespace DraveRia
         /// </summary>
         private void scShowFPS(object sender, ExecutedRoutedEventArgs e)
         {
-            NSInformWallManagerManaged m_WallManager = m_Service.m_InformWallManager;
+            NSInformWallManagerManaged wallManager = m_Service.m_InformWallManager;
             if (isShowFps)
             {
 
                 isShowFps = false;
-                m_WallManager.EnableStatistics(false, null);
+                wallManager.EnableStatistics(false, null);
 
                 brOSDBar.Visibility = Visibility.Hidden;
                 showStatusInfo(isShowFps);
@@ -931,7 +931,7 @@ namespace DraveRia
 
                 // The statistics callback is registered only while the readout is shown, and it is
                 // removed again by passing null.
-                m_WallManager.EnableStatistics(true, OnStatisticsDataUpdate);
+                wallManager.EnableStatistics(true, OnStatisticsDataUpdate);
 
                 this.imOSDBarFPS.Content = m_fpsReal;
                 if (m_bEnableQuickSync)

@@ -55,7 +55,7 @@ namespace DraveRia
         /// type 0; otherwise the user gets a warning and the state is left as it was. Disabling has
         /// no precondition.
         /// </summary>
-        private void scEnableQuickSync(object sender, ExecutedRoutedEventArgs e)
+        private void scToggleQuickSync(object sender, ExecutedRoutedEventArgs e)
         {
             PropertyManagerManaged propertyManager = PropertyManagerManaged.defaultPropertyManager();
             // The defaults (false and 0) stay in place if GetProperty does not overwrite them, so
@@ -320,10 +320,10 @@ namespace DraveRia
                 try
                 {
                     Dns.GetHostEntry("localhost");
-                    IPAddress anyAddress = IPAddress.Parse("127.0.0.1");
-                    IPEndPoint remoteEP = new IPEndPoint(anyAddress, 6002);
+                    IPAddress loopbackAddress = IPAddress.Parse("127.0.0.1");
+                    IPEndPoint remoteEP = new IPEndPoint(loopbackAddress, 6002);
 
-                    Socket s = new Socket(anyAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                    Socket s = new Socket(loopbackAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                     s.Connect(remoteEP);
                     // The payload is JSON holding a nested JSON string. The trailing form feed
                     // appears to end the message for the receiver.

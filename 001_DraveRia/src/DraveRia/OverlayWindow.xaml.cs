@@ -130,24 +130,24 @@ namespace DraveRia
 
             Process[] myCivetwebAPP = Process.GetProcessesByName("CivetWeb32");
             {
-                foreach (Process civetwebPath in myCivetwebAPP)
+                foreach (Process civetwebProcess in myCivetwebAPP)
                 {
                     // Kill can throw if the process has already exited or access is denied. Exit
                     // must continue regardless, so the exception is swallowed.
                     try
                     {
-                        civetwebPath.Kill();
+                        civetwebProcess.Kill();
                     }
                     catch { }
                 }
             }
             Process[] myCgiAPP = Process.GetProcessesByName("cgi-image.cgi");
             {
-                foreach (Process cgiPath in myCgiAPP)
+                foreach (Process cgiProcess in myCgiAPP)
                 {
                     try
                     {
-                        cgiPath.Kill();
+                        cgiProcess.Kill();
                     }
                     catch { }
                 }
@@ -550,13 +550,13 @@ namespace DraveRia
                 // units, so the size is divided by the DPI factor. For example, a factor of 1.5
                 // turns a width of 1920 into 1280. If either factor comes back zero, the size is
                 // left unchanged to avoid dividing by zero.
-                double m_dXDpiFactor = 0;
-                double m_dYDpiFactor = 0;
-                DpiConverter.GetDpiFactor(this, ref m_dXDpiFactor, ref m_dYDpiFactor);
-                if (m_dXDpiFactor != 0 && m_dYDpiFactor != 0)
+                double xDpiFactor = 0;
+                double yDpiFactor = 0;
+                DpiConverter.GetDpiFactor(this, ref xDpiFactor, ref yDpiFactor);
+                if (xDpiFactor != 0 && yDpiFactor != 0)
                 {
-                    border.Width = rect.width / m_dXDpiFactor;
-                    border.Height = rect.height / m_dYDpiFactor;
+                    border.Width = rect.width / xDpiFactor;
+                    border.Height = rect.height / yDpiFactor;
                 }
                 border.VerticalAlignment = VerticalAlignment.Top;
                 border.HorizontalAlignment = HorizontalAlignment.Left;
@@ -638,13 +638,13 @@ namespace DraveRia
 
                     Border border = viewBorder.Key;
                     PMSystem.OutputDebugMessage("reset border, width:{0}, height:{1}", info.Rect.width, info.Rect.height);
-                    double m_dXDpiFactor = 0;
-                    double m_dYDpiFactor = 0;
-                    DpiConverter.GetDpiFactor(this, ref m_dXDpiFactor, ref m_dYDpiFactor);
-                    if (m_dXDpiFactor != 0 && m_dYDpiFactor != 0)
+                    double xDpiFactor = 0;
+                    double yDpiFactor = 0;
+                    DpiConverter.GetDpiFactor(this, ref xDpiFactor, ref yDpiFactor);
+                    if (xDpiFactor != 0 && yDpiFactor != 0)
                     {
-                        border.Width = info.Rect.width / m_dXDpiFactor;
-                        border.Height = info.Rect.height / m_dYDpiFactor;
+                        border.Width = info.Rect.width / xDpiFactor;
+                        border.Height = info.Rect.height / yDpiFactor;
                     }
                     Point borderPos = gdWinContainer.PointFromScreen(new Point(info.Rect.x, info.Rect.y));
                     border.Margin = new Thickness(borderPos.X, borderPos.Y, 0, 0);

@@ -23,8 +23,8 @@ namespace DraveRia
         private void ConfirmBtn_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.Application.Restart();
-            Process[] cibetwebProc = Process.GetProcessesByName("CivetWeb32");
-            foreach (Process process in cibetwebProc)
+            Process[] civetWebProcesses = Process.GetProcessesByName("CivetWeb32");
+            foreach (Process process in civetWebProcesses)
             {
                 process.Kill();
             }

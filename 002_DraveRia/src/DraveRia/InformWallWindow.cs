@@ -99,18 +99,18 @@ namespace DraveRia
             var wih = new WindowInteropHelper(this);
             // WS_EX_TOOLWINDOW is ORed into the existing extended style so other style bits are
             // kept; a tool window stays out of the Alt+Tab list.
-            int trans = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE);
-            trans = trans | (int)TalviVel.User32Api.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
-            TalviVel.User32Api.SetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)trans);            
+            int exStyle = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE);
+            exStyle = exStyle | (int)TalviVel.User32Api.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+            TalviVel.User32Api.SetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);            
             ShowInTaskbar = false;
         }
 
         private void BecomeNormalWin()
         {
             var wih = new WindowInteropHelper(this);
-            int trans = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE);
-            trans = trans & ~(int)TalviVel.User32Api.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
-            TalviVel.User32Api.SetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)trans);            
+            int exStyle = (int)TalviVel.User32Api.GetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE);
+            exStyle = exStyle & ~(int)TalviVel.User32Api.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+            TalviVel.User32Api.SetWindowLong(wih.Handle, (int)TalviVel.User32Api.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);            
             ShowInTaskbar = false;
         }
 
@@ -332,13 +332,13 @@ namespace DraveRia
                {
                    // A zero handle means no window titled "ProjectionWindow" exists, and then
                    // nothing is resized or activated.
-                   IntPtr windowToWCIF = FindWindow(null, "ProjectionWindow");
+                   IntPtr hProjectionWnd = FindWindow(null, "ProjectionWindow");
                    // SingleOrDefault yields null when no window is named "Overlay" and throws when
                    // two are; either failure is swallowed by the catch below.
                    var overlayWindow = Application.Current.Windows.OfType<Window>().SingleOrDefault(w => w.Name == "Overlay");
                    IntPtr hwnd = new WindowInteropHelper(overlayWindow).Handle;
 
-                   if (windowToWCIF != IntPtr.Zero)
+                   if (hProjectionWnd != IntPtr.Zero)
                    {
                        double width = SystemParameters.PrimaryScreenWidth;
                        double height = SystemParameters.PrimaryScreenHeight;
@@ -349,7 +349,7 @@ namespace DraveRia
                        // SWP_NOZORDER keeps the projection window's stacking order, so only its
                        // position and size change; it is placed at 0,0 and covers the primary
                        // screen.
-                       SetWindowPos(windowToWCIF.ToInt32(), 0, 0, 0, (Int32)width, (Int32)height, SWP_SHOWWINDOW | SWP_NOZORDER);
+                       SetWindowPos(hProjectionWnd.ToInt32(), 0, 0, 0, (Int32)width, (Int32)height, SWP_SHOWWINDOW | SWP_NOZORDER);
                        // The overlay window is brought forward after the projection window is
                        // resized, so it ends up above it.
                        SwitchToThisWindow(hwnd, true);

@@ -148,7 +148,7 @@ namespace DraveRia
         /// 
         public bool CheckNetworkStatus_WiFi()
         {
-            bool isALAN = false;
+            bool isWLAN = false;
             string ipAddress = null;
             bool executeState = false;
             string myConnectionProfileName = "LAN";
@@ -170,7 +170,7 @@ namespace DraveRia
                             if (ipInfo.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
                                 ipAddress = ipInfo.Address.ToString();
-                                isALAN = true;
+                                isWLAN = true;
                                 break;
                             }
                         }
@@ -187,7 +187,7 @@ namespace DraveRia
                 NSSModel.PMSystem.OutputDebugMessage("NetworkMonitor - CheckNetworkStatus_WiFi - Exception:%s", ex.Message);
             }
 
-            if (isALAN)
+            if (isWLAN)
             {
                 m_RouterName = myConnectionProfileName;
                 m_NetworkState = (int)NetwordState.kNS_WIFI;
@@ -346,7 +346,7 @@ namespace DraveRia
         /// <returns></returns>
         private string GetLocalIPv4_SoftAP()
         {
-            string ipAddrList = "";
+            string ipAddress = "";
 
             try
             {
@@ -360,7 +360,7 @@ namespace DraveRia
                         {
                             if (UnicastIPAddressInformationObject.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
-                                ipAddrList = UnicastIPAddressInformationObject.Address.ToString();
+                                ipAddress = UnicastIPAddressInformationObject.Address.ToString();
                             }
                         }
                     }
@@ -371,7 +371,7 @@ namespace DraveRia
 
             }
 
-            return ipAddrList;
+            return ipAddress;
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ namespace DraveRia
         /// <returns></returns>
         private string GetLocalIPv4()
         {
-            string ipAddrList = "";
+            string ipAddress = "";
 
             try
             {
@@ -394,7 +394,7 @@ namespace DraveRia
                         {
                             if (UnicastIPAddressInformationObject.Address.AddressFamily == AddressFamily.InterNetwork)
                             {
-                                ipAddrList = UnicastIPAddressInformationObject.Address.ToString();
+                                ipAddress = UnicastIPAddressInformationObject.Address.ToString();
                             }
                         }
                     }
@@ -405,7 +405,7 @@ namespace DraveRia
                 NSSModel.PMSystem.OutputDebugMessage("NetworkMonitor - GetLocalIPv4 - Exception:%s", ex.Message);
             }
 
-            return ipAddrList;
+            return ipAddress;
         }
 
         /// <summary>

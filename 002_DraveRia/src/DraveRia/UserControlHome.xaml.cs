@@ -54,11 +54,11 @@ namespace DraveRia
             int iLineColorB = ini.GetIntValue("NewStandby_LineColor", "ForeColor_B", 169);  //顏色
 
             //---------(--iOS共用--)----------
-            Color cGridSplitterColor = Color.FromArgb((byte)iLineColorA, (byte)iLineColorR, (byte)iLineColorG, (byte)iLineColorB);
+            Color cLineColor = Color.FromArgb((byte)iLineColorA, (byte)iLineColorR, (byte)iLineColorG, (byte)iLineColorB);
             // Here line1 and line2 are Line shapes, so the colour goes to Stroke; the Ios and
             // MacOS panels use GridSplitters and set Background instead.
-            line1.Stroke = new SolidColorBrush(cGridSplitterColor);
-            line2.Stroke = new SolidColorBrush(cGridSplitterColor);
+            line1.Stroke = new SolidColorBrush(cLineColor);
+            line2.Stroke = new SolidColorBrush(cLineColor);
         }
     }
 }

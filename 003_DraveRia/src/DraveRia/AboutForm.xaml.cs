@@ -157,8 +157,8 @@ namespace DraveRia {
                 // The path is joined with no separator, so it relies on UiFolder ending in "\\",
                 // as the default does.
                 Uri uri = new Uri(InitWindow.UiFolder + "Buttons\\Exit.png", UriKind.Absolute);
-                ImageSource m_ImaCloseSrc = new System.Windows.Media.Imaging.BitmapImage(uri);
-                imClose.Source = m_ImaCloseSrc;
+                ImageSource closeSrc = new System.Windows.Media.Imaging.BitmapImage(uri);
+                imClose.Source = closeSrc;
             } catch (Exception ex) {
                 NSSModel.PMSystem.OutputDebugMessage("LoadImage failed - {0}", ex.Message);
             }

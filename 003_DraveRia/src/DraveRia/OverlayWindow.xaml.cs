@@ -212,7 +212,7 @@ namespace DraveRia
             scShowFPSCommand.InputGestures.Add(new KeyGesture(Key.F, ModifierKeys.Control | ModifierKeys.Alt));
             this.CommandBindings.Add(new CommandBinding(scShowFPSCommand, scShowFPS));
             scTestQuickSync.InputGestures.Add(new KeyGesture(Key.Q, ModifierKeys.Control | ModifierKeys.Alt));
-            this.CommandBindings.Add(new CommandBinding(scTestQuickSync, scEnableQuickSync));
+            this.CommandBindings.Add(new CommandBinding(scTestQuickSync, scToggleQuickSync));
         }
 
         /// <summary>
