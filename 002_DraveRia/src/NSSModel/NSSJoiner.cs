@@ -29,7 +29,7 @@ namespace NSSModel
         /// <summary>
         /// Starts at 5, so a new joiner accepts StartFeature.
         /// </summary>
-        private int m_FeatureStatue = 5; // From NSSFeature.stDef
+        private int m_FeatureStatue = (int)NSSModel.FeatureStatus.kStopped;
         private int m_OperationError;
         private AutoResetEvent m_CMDReturnEvent = new AutoResetEvent(false);
         private PBCCommandAssistant m_CommandAssistant = new PBCCommandAssistant();
@@ -88,7 +88,7 @@ namespace NSSModel
         {
             int retValue = 0;
             
-            if( m_FeatureStatue != 5)
+            if( m_FeatureStatue != (int)NSSModel.FeatureStatus.kStopped)
             {
                 // Busy
                 return -1;
@@ -113,7 +113,7 @@ namespace NSSModel
             // CancelOperation to veto the start, and the code it sets is returned without issuing
             // the job.
             m_OperationError = 0;
-            FeatureStatus = 1; // "Starting"
+            FeatureStatus = (int)NSSModel.FeatureStatus.kInitiating;
 
             if (m_OperationError != 0)
             {
@@ -137,7 +137,7 @@ namespace NSSModel
             if (retValue != 0)
             {
                 CurrentFeature = null;
-                FeatureStatus = 5; // Stop
+                FeatureStatus = (int)NSSModel.FeatureStatus.kStopped;
             }
 
             return retValue;
@@ -153,7 +153,7 @@ namespace NSSModel
 
             int retValue = 0;
 
-            if (m_FeatureStatue != 2) 
+            if (m_FeatureStatue != (int)NSSModel.FeatureStatus.kRunning) 
             {
                 // Busy
                 return -1;
@@ -169,7 +169,7 @@ namespace NSSModel
             m_OperationError = 0;
             // Same veto as StartFeature: a handler calling CancelOperation during Stopping skips
             // the job.
-            FeatureStatus = 4; // "Stopping"
+            FeatureStatus = (int)NSSModel.FeatureStatus.kEnding;
 
             if (m_OperationError != 0)
             {
@@ -207,7 +207,7 @@ namespace NSSModel
             // 2. execSetScreenMirrorStoppedContextInGUIThread while MirrorServer is Stop ( Triggered by Host Stop()) 
             // 3. execSetScreenMirroringContextInGUIThread the result when we restart the mirroring ( Triggered by Current Modification )
     
-            if (State == 2) // "Started"
+            if (State == (int)NSSModel.FeatureStatus.kRunning)
             {
                 // With no WPF application there is no dispatcher, so the status is dropped. Invoke
                 // is synchronous, so the state has changed by the time this returns.
@@ -221,7 +221,7 @@ namespace NSSModel
                 // Other states, such as 1 or 4, are ignored.
                 if (m_CurrentFeature != null &&
                     m_CurrentFeature.m_FeatureID == NSSFeature.TranslateFeatureName(FeatureName) &&
-                    State == 5)
+                    State == (int)NSSModel.FeatureStatus.kStopped)
                 {
                     if (System.Windows.Application.Current == null)
                         return;
@@ -267,7 +267,7 @@ namespace NSSModel
             }
             // Also reached when StartFeature already set the feature, moving the status from 1 to
             // 2.
-            FeatureStatus = 2; // Started
+            FeatureStatus = (int)NSSModel.FeatureStatus.kRunning;
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace NSSModel
         /// </summary>
         private void execSetScreenMirrorStoppedContextInGUIThread(string FeatureName, object hFeature)
         {
-            FeatureStatus = 5; // Stopped
+            FeatureStatus = (int)NSSModel.FeatureStatus.kStopped;
             CurrentFeature = null;
         }
     }

@@ -41,7 +41,7 @@ namespace NSSModel
         {
             // Starts as stopped, so OnScreenChanged ignores resolution until OnFeatureDidStart
             // sets 2.
-            m_CurrentStatus = 5;
+            m_CurrentStatus = (int)NSSModel.FeatureStatus.kStopped;
         }
 
         public MirrorMode CurrentMode
@@ -147,7 +147,7 @@ notiManager.PostNotification("PM_Desktop_MirrorArea", param1);
 
         public override void OnFeatureDidStart()
         {
-            m_CurrentStatus = 2; // Running
+            m_CurrentStatus = (int)NSSModel.FeatureStatus.kRunning;
             int width = 0;
             int height = 0;
 
@@ -214,14 +214,14 @@ NotificationManagerManaged noti = NotificationManagerManaged.defaultNotification
         }
         public override void OnFeatureDidStop()
         {
-            m_CurrentStatus = 5; // Stop 
+            m_CurrentStatus = (int)NSSModel.FeatureStatus.kStopped;
         }
 
         // Screen Changed Handle
         public void OnScreenChanged()
         {
             // Only valid when Status == Running
-            if (m_CurrentStatus == 2)
+            if (m_CurrentStatus == (int)NSSModel.FeatureStatus.kRunning)
             {
                 // Unlike OnFeatureDidStart, zero screens falls back to the primary size here. The
                 // ScreenChanged event below fires in every status; only this size check needs
