@@ -207,7 +207,7 @@ namespace DraveRia
 
             // The firmware button is usable only when the pairing mode setting equals 1.
             mode = m_Setting.NetworkPairingMode;
-            if (mode == 1)
+            if (mode == (int)NetworkPairingMode.kVideo)
             {
                 FWUpdateBt.IsEnabled = true;
             }
@@ -336,11 +336,11 @@ namespace DraveRia
                 int networkStatus = mNetworkMonitor.getNetworkStatus();
                 // Only network states 1 and 5 fill in the router name automatically; in any other
                 // state the box stays empty.
-                if (networkStatus == 1)
+                if (networkStatus == (int)NetworkMonitor.NetwordState.kNS_WIFI)
                 {
                     RouterNameTextBox.Text = mNetworkMonitor.getRouterName();
                 }
-                else if (networkStatus == 5)
+                else if (networkStatus == (int)NetworkMonitor.NetwordState.kNS_WIFI_HOTSPOT)
                 {
                     RouterNameTextBox.Text = mNetworkMonitor.getRouterName();
                 }

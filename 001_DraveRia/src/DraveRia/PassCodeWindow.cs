@@ -538,9 +538,9 @@ namespace DraveRia
             string gridCoordinate = GetDefaultGridCoordinate();
 
             bool ok = true;
-            if (type == 0)
+            if (type == (int)passCodeWindowMode.TxPairing)
                 ok = configReader.ParseConfig((InitWindow.UiFolder) + "\\Layout\\TxPairing\\PassCode_Window_Position.dat");
-            else if (type == 1)
+            else if (type == (int)passCodeWindowMode.ReceiverActivate)
                 ok = configReader.ParseConfig((InitWindow.UiFolder) + "\\Layout\\TxPairing\\Activated_Window_Position.dat");
             if (ok == false)
             {
@@ -666,18 +666,18 @@ namespace DraveRia
         {
             if (lbProductName != null && lbProductName.Visibility == Visibility.Visible)
             {
-                if (mType == 0)
+                if (mType == (int)passCodeWindowMode.TxPairing)
                     lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("TITLE", "TxPassCodeWindow", "PAIR");
-                else if (mType == 1)
+                else if (mType == (int)passCodeWindowMode.ReceiverActivate)
                     lbProductName.Content = GuiService.GetDefaultGuiService().GetLanuageString("TITLE", "TxActivateWindow", "PRESENT");
             }
 
             if (lbContent != null && lbContent.Visibility == Visibility.Visible)
             {
                 String oriString = "";
-                if (mType == 0)
+                if (mType == (int)passCodeWindowMode.TxPairing)
                     oriString = GuiService.GetDefaultGuiService().GetLanuageString("Content", "TxPassCodeWindow", "Enter the code below on&nbsp;the Orbisview screen to pair&nbsp;and start sharing");
-                else if (mType == 1)
+                else if (mType == (int)passCodeWindowMode.ReceiverActivate)
                     oriString = GuiService.GetDefaultGuiService().GetLanuageString("Content", "TxActivateWindow", "Orbisview would like to share &nbsp;its screen.");
 
                 if (oriString.Contains("&nbsp;"))

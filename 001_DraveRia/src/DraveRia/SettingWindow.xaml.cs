@@ -891,11 +891,11 @@ namespace DraveRia
             bool result = UpdateTxChecker.checkForHIDDevice();
             if (result)
             {
-                setting.NetworkPairingMode = 2;
+                setting.NetworkPairingMode = (int)NetworkPairingMode.kUsbHID;
             }
             else
             {
-                setting.NetworkPairingMode = 1;
+                setting.NetworkPairingMode = (int)NetworkPairingMode.kVideo;
             }
 
             int networkPairingType = setting.NetworkPairingMode;
@@ -904,7 +904,7 @@ namespace DraveRia
             int pairingWithNotNormalErrorCode = 0;
             showMessageToUser = false;
 
-            if (networkPairingType == 1)
+            if (networkPairingType == (int)NetworkPairingMode.kVideo)
             {
                 showMessageToUser = true;
                 int WifiCount = 0;
@@ -932,7 +932,7 @@ namespace DraveRia
                         NetworkMonitor myMonitor = InitWindow.m_NetworkMonitor;
                         int networkStatus = myMonitor.getNetworkStatus();
 
-                        if (networkStatus == 0)
+                        if (networkStatus == (int)NetworkMonitor.NetwordState.kNS_NotConnect)
                         {
                             pairingWithNotNormal = true;
                             pairingWithNotNormalErrorCode = 1;
@@ -940,7 +940,7 @@ namespace DraveRia
                     }
                 }
             }
-            else if (networkPairingType == 2)
+            else if (networkPairingType == (int)NetworkPairingMode.kUsbHID)
             {
                 bool hidFound = false;
 
@@ -1013,11 +1013,11 @@ namespace DraveRia
             else
             {
                 string PairingMsg = "";
-                if (networkPairingType == 2)
+                if (networkPairingType == (int)NetworkPairingMode.kUsbHID)
                 {
                     PairingMsg = GuiService.GetDefaultGuiService().GetLanuageString("WIRED_PAIRIN", "SettingWindow", "Wired pairing");
                 }
-                else if (networkPairingType == 1)
+                else if (networkPairingType == (int)NetworkPairingMode.kVideo)
                 {
                     PairingMsg = GuiService.GetDefaultGuiService().GetLanuageString("WIRELESS_PAIRING", "SettingWindow", "Wireless pairing");
                 }
@@ -1060,11 +1060,11 @@ namespace DraveRia
         {
             AppSetting setting = AppSetting.GetDefaultSetting();
             int networkPairingType = setting.NetworkPairingMode;
-            if (networkPairingType == 0)
+            if (networkPairingType == (int)NetworkPairingMode.kAudio)
             {
                 return;
             }
-            else if (networkPairingType == 1)
+            else if (networkPairingType == (int)NetworkPairingMode.kVideo)
             {
                 List<NetworkMonitor.NetworkAdapter> adapterList_Lan = NetworkMonitor.GetDefaultNetworkMonitor().getNetworkAdapter_Lan();
                 if (adapterList_Lan.Count > 0)

@@ -1245,11 +1245,11 @@ namespace DraveRia
             bool hidExit = UpdateTxChecker.checkForHIDDevice();
             if (hidExit == true)
             {
-                tempSetting.NetworkPairingMode = 2;
+                tempSetting.NetworkPairingMode = (int)NetworkPairingMode.kUsbHID;
             }
             else
             {
-                tempSetting.NetworkPairingMode = 1;
+                tempSetting.NetworkPairingMode = (int)NetworkPairingMode.kVideo;
             }
             int pairingMode = tempSetting.NetworkPairingMode;
             bool returnValue = false;
@@ -1261,10 +1261,10 @@ namespace DraveRia
             // ahead.
             switch (pairingMode)
             {
-                case 0:
+                case (int)NetworkPairingMode.kAudio:
                     returnValue = false;
                     break;
-                case 1:
+                case (int)NetworkPairingMode.kVideo:
                     {
                         showMessageToUser = true;
 
@@ -1288,7 +1288,7 @@ namespace DraveRia
                             {
                                 NetworkMonitor tempNetworkMonitor = InitWindow.m_NetworkMonitor;
                                 int nNetworkState = tempNetworkMonitor.getNetworkStatus();
-                                if (nNetworkState == 0)
+                                if (nNetworkState == (int)NetworkMonitor.NetwordState.kNS_NotConnect)
                                 {
                                     returnValue = true;
                                     nMsgType = 1;
@@ -1297,7 +1297,7 @@ namespace DraveRia
                         }
                     }
                     break;
-                case 2:
+                case (int)NetworkPairingMode.kUsbHID:
                     {
                         bool hidResult = false;
                         // The HID check runs a second time here. A device removed between the two
@@ -1371,11 +1371,11 @@ namespace DraveRia
             else
             {
                 string strWarning = "";
-                if (pairingMode == 2)
+                if (pairingMode == (int)NetworkPairingMode.kUsbHID)
                 {
                     strWarning = GuiService.GetDefaultGuiService().GetLanuageString("WIRED_PAIRIN", "SettingWindow", "Wired pairing");
                 }
-                else if (pairingMode == 1)
+                else if (pairingMode == (int)NetworkPairingMode.kVideo)
                 {
                     strWarning = GuiService.GetDefaultGuiService().GetLanuageString("WIRELESS_PAIRING", "SettingWindow", "Wireless pairing");
                 }
@@ -1418,9 +1418,9 @@ namespace DraveRia
 
             switch (nWorkMode)
             {
-                case 0:
+                case (int)NetworkPairingMode.kAudio:
                     return;
-                case 1:
+                case (int)NetworkPairingMode.kVideo:
                     {
                         List<NetworkMonitor.NetworkAdapter> networkList = NetworkMonitor.GetDefaultNetworkMonitor().getNetworkAdapter_Lan();
                         if (networkList.Count > 0)

@@ -28,7 +28,7 @@ namespace DraveRia
 
 		private bool isEnable = true;
 		private int isGroup = 1;
-		private int isType = 1;
+		private int isType = (int)eImgBtnType.NORMAL_BUTTON;
 		private string text = "";
 		public int Group
 		{
@@ -181,13 +181,13 @@ namespace DraveRia
 		private void ImageBtn_MouseEnter(object sender, MouseEventArgs e)
 		{
 			// Type 0 is the logo button: it ignores all mouse input and never raises Click.
-			if (Type == 0) return;
+			if (Type == (int)eImgBtnType.LOGO_BUTTON) return;
 
 			if (isEnable)
 			{
 				// A toggle button that is pressed keeps its down image while the pointer moves in
 				// or out.
-				if (Type == 2 && isPressed)
+				if (Type == (int)eImgBtnType.TOGGLE_BUTTON && isPressed)
 					return;
 
 				isEntered = true;
@@ -197,11 +197,11 @@ namespace DraveRia
 
 		private void ImageBtn_MouseLeave(object sender, MouseEventArgs e)
 		{
-			if (Type == 0) return;
+			if (Type == (int)eImgBtnType.LOGO_BUTTON) return;
 
 			if (isEnable)
 			{
-				if (Type == 2 && isPressed)
+				if (Type == (int)eImgBtnType.TOGGLE_BUTTON && isPressed)
 					return;
 
 				// For a normal button, leaving while held cancels the press, so a later release
@@ -214,13 +214,13 @@ namespace DraveRia
 
 		private void ImageBtn_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 		{
-			if (Type == 0) return;
+			if (Type == (int)eImgBtnType.LOGO_BUTTON) return;
 
 			if (isEnable)
 			{
 				// A toggle button flips and raises Click on press; a normal button raises Click
 				// only on release.
-				if (Type == 2)
+				if (Type == (int)eImgBtnType.TOGGLE_BUTTON)
 				{
 					isPressed = !isPressed;
 					if (Click != null)
@@ -237,13 +237,13 @@ namespace DraveRia
 
 		private void ImageBtn_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			if (Type == 0) return;
+			if (Type == (int)eImgBtnType.LOGO_BUTTON) return;
 
 			if (isEnable)
 			{
 				// Click is raised only if the press started on this image, since leaving clears
 				// isPressed first.
-				if (Type == 1 && isPressed == true)
+				if (Type == (int)eImgBtnType.NORMAL_BUTTON && isPressed == true)
 				{
 					isPressed = false;
 					ImageBtn.Source = imageUp;

@@ -225,9 +225,9 @@ namespace DraveRia
 
 		public static void SetWinFullScreen(IntPtr hwnd)
 		{
-			int cx = GetSystemMetrics(0);
-			int cy = GetSystemMetrics(1);
-			SetWindowPos(hwnd, IntPtr.Zero, 0, 0, cx, cy, 0x0040);
+			int cx = GetSystemMetrics(SM_CXSCREEN);
+			int cy = GetSystemMetrics(SM_CYSCREEN);
+			SetWindowPos(hwnd, IntPtr.Zero, 0, 0, cx, cy, SWP_SHOWWINDOW);
 		}
 
         public static void OutputDebugMessage(string sFotmat, params object[] objects)
