@@ -213,7 +213,7 @@ namespace DraveRia
 
             // The list is filled only in moderator (2) or annotator (1) mode. The feature-status
             // handler below is attached in every mode, including basic.
-            if ((m_Service.ConferenceControlMode == 2/*moderator mode*/) || (m_Service.ConferenceControlMode == 1/*annotator mode*/))
+            if ((m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_GRID_CONTROL) || (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_AUTO_CONTROL))
             {
                 AttendeeInfoForListBox item = new AttendeeInfoForListBox();
                 item.JoinerName = info.JoinerID;
@@ -491,7 +491,7 @@ namespace DraveRia
         private void OnConferenceControlModeChanged(object Sender, int oldValue, int newValue)
         {
             // moderator mode
-            if (newValue == 2)
+            if (newValue == NSSConferenceControlMode.MODE_GRID_CONTROL)
             {
                 imDocumentShareAction_Enable = true;
                 // These subscriptions are added each time moderator or annotator mode is entered.
@@ -506,15 +506,15 @@ namespace DraveRia
                 UpdateActionShortCutImg();
                 if (InitWindow.m_StandbyWin != null)
                 {
-                    InitWindow.m_StandbyWin.SetBackgroundMode(2);
+                    InitWindow.m_StandbyWin.SetBackgroundMode(NSSConferenceControlMode.MODE_GRID_CONTROL);
                 }
                 else if (InitWindow.m_StandbyWinNewi3 != null)
                 {
-                    InitWindow.m_StandbyWinNewi3.SetBackgroundMode(2);
+                    InitWindow.m_StandbyWinNewi3.SetBackgroundMode(NSSConferenceControlMode.MODE_GRID_CONTROL);
                 }
 
             } // annotator mode
-            else if (newValue == 1)
+            else if (newValue == NSSConferenceControlMode.MODE_AUTO_CONTROL)
             {
                 imDocumentShareAction_Enable = true;
                 imConferenceAction_Enable = false;
@@ -528,14 +528,14 @@ namespace DraveRia
                 UpdateActionShortCutImg();
                 if (InitWindow.m_StandbyWin != null)
                 {
-                    InitWindow.m_StandbyWin.SetBackgroundMode(1);
+                    InitWindow.m_StandbyWin.SetBackgroundMode(NSSConferenceControlMode.MODE_AUTO_CONTROL);
                 }
                 else if (InitWindow.m_StandbyWinNewi3 != null)
                 {
-                    InitWindow.m_StandbyWinNewi3.SetBackgroundMode(1);
+                    InitWindow.m_StandbyWinNewi3.SetBackgroundMode(NSSConferenceControlMode.MODE_AUTO_CONTROL);
                 }
             } // basic mode
-            else if (newValue == 0)
+            else if (newValue == NSSConferenceControlMode.MODE_FREE_CONTROL)
             {
                 imDocumentShareAction_Enable = false;
                 // Unsubscribing the hot zones stops the attendee list from reappearing in basic
@@ -576,11 +576,11 @@ namespace DraveRia
 
                 if (InitWindow.m_StandbyWin != null)
                 {
-                    InitWindow.m_StandbyWin.SetBackgroundMode(0);
+                    InitWindow.m_StandbyWin.SetBackgroundMode(NSSConferenceControlMode.MODE_FREE_CONTROL);
                 }
                 else if (InitWindow.m_StandbyWinNewi3 != null)
                 {
-                    InitWindow.m_StandbyWinNewi3.SetBackgroundMode(0);
+                    InitWindow.m_StandbyWinNewi3.SetBackgroundMode(NSSConferenceControlMode.MODE_FREE_CONTROL);
                 }
             }
         }
@@ -748,7 +748,7 @@ namespace DraveRia
                 Uri uri = null;
                 // In basic mode (0) the hover icon offers enabling conference mode. Any other mode
                 // shows the disable variant.
-                if (m_Service.ConferenceControlMode == 0)
+                if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL)
                 {
                     // onmouse enter when basic mode, it is to show conference enable
                     uri = new Uri(InitWindow.UiFolder + "ActionShortCut\\ConferenceDisable_O.png", UriKind.Absolute);
@@ -768,7 +768,7 @@ namespace DraveRia
         {
             if (imConferenceAction_Enable)
             {
-                if (m_Service.ConferenceControlMode == 0)
+                if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL)
                 {
                     // onmouse leave when basic mode, it is to show conference enable
                     Uri uri = new Uri(InitWindow.UiFolder + "ActionShortCut\\ConferenceDisable.png", UriKind.Absolute);
@@ -793,37 +793,37 @@ namespace DraveRia
             {
                 // The button toggles only between basic (0) and moderator (2). Annotator mode (1)
                 // does nothing here.
-                if (m_Service.ConferenceControlMode == 0/*basic mode*/)
+                if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL)
                 {
                     // if it is in basic mode, then change mode to moderator
                     Uri uri = new Uri(InitWindow.UiFolder + "ActionShortCut\\ConferenceDisable_P.png", UriKind.Absolute);
                     ImageSource imageSource = new BitmapImage(uri);
                     imConferenceAction.Source = imageSource;
                     // The standby background is switched to match the new mode right away.
-                    m_Service.SetConferenceControlMode(2);
+                    m_Service.SetConferenceControlMode(NSSConferenceControlMode.MODE_GRID_CONTROL);
                     if (InitWindow.m_StandbyWin != null)
                     {
-                        InitWindow.m_StandbyWin.SetBackgroundMode(2);
+                        InitWindow.m_StandbyWin.SetBackgroundMode(NSSConferenceControlMode.MODE_GRID_CONTROL);
                     }
                     else if (InitWindow.m_StandbyWinNewi3 != null)
                     {
-                        InitWindow.m_StandbyWinNewi3.SetBackgroundMode(2);
+                        InitWindow.m_StandbyWinNewi3.SetBackgroundMode(NSSConferenceControlMode.MODE_GRID_CONTROL);
                     }
                 }
-                else if (m_Service.ConferenceControlMode == 2/*moderator mode*/)
+                else if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_GRID_CONTROL)
                 {
                     // if it is in moderator mode, then change mode to basic
                     Uri uri = new Uri(InitWindow.UiFolder + "ActionShortCut\\ConferenceEnable_P.png", UriKind.Absolute);
                     ImageSource imageSource = new BitmapImage(uri);
                     imConferenceAction.Source = imageSource;
-                    m_Service.SetConferenceControlMode(0);
+                    m_Service.SetConferenceControlMode(NSSConferenceControlMode.MODE_FREE_CONTROL);
                     if (InitWindow.m_StandbyWin != null)
                     {
-                        InitWindow.m_StandbyWin.SetBackgroundMode(0);
+                        InitWindow.m_StandbyWin.SetBackgroundMode(NSSConferenceControlMode.MODE_FREE_CONTROL);
                     }
                     else if (InitWindow.m_StandbyWinNewi3 != null)
                     {
-                        InitWindow.m_StandbyWinNewi3.SetBackgroundMode(0);
+                        InitWindow.m_StandbyWinNewi3.SetBackgroundMode(NSSConferenceControlMode.MODE_FREE_CONTROL);
                     }
                 }
             }

@@ -320,7 +320,7 @@ namespace DraveRia
                 Uri iconUri;
                 // While in conference mode with at least one joiner, every mouse state shows the
                 // Connecting icon instead of the pressed or hover icon.
-                if (m_Service.ConferenceControlMode == 0)
+                if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL)
                 {
                     iconUri = new Uri(InitWindow.UiFolder + "ActionShortCut\\DocumentShare_P.png", UriKind.Absolute);
                 }
@@ -360,7 +360,7 @@ namespace DraveRia
             if (imDocumentShareAction_Enable)
             {
                 Uri iconUri;
-                if (m_Service.ConferenceControlMode == 0)
+                if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL)
                 {
                     iconUri = new Uri(InitWindow.UiFolder + "ActionShortCut\\DocumentShare.png", UriKind.Absolute);
                 }
@@ -385,7 +385,7 @@ namespace DraveRia
             if (imDocumentShareAction_Enable)
             {
                 Uri iconUri;
-                if (m_Service.ConferenceControlMode == 0)
+                if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL)
                 {
                     iconUri = new Uri(InitWindow.UiFolder + "ActionShortCut\\DocumentShare_O.png", UriKind.Absolute);
                 }
@@ -455,7 +455,7 @@ namespace DraveRia
                 imEnableUsbBackChannelAction_Enable = false;
                 // Document share is offered only outside mirror mode, which is
                 // ConferenceControlMode 0.
-                if (m_Service.ConferenceControlMode != 0)//not mirror mode
+                if (m_Service.ConferenceControlMode != NSSConferenceControlMode.MODE_FREE_CONTROL)//not mirror mode
                 {
                     imDocumentShareAction_Enable = true;
                 }
@@ -466,7 +466,7 @@ namespace DraveRia
                 imSetting_Enable = true;
                 // The conference action is re-enabled only when the mode is not 1 and the
                 // conference feature is on. Otherwise the flag keeps its previous value.
-                if (m_Service.ConferenceControlMode != 1 && m_bConferenceMode_Enable)//not Conference (client) mode
+                if (m_Service.ConferenceControlMode != NSSConferenceControlMode.MODE_AUTO_CONTROL && m_bConferenceMode_Enable)//not Conference (client) mode
                 {
                     imConferenceAction_Enable = true;
                 }
@@ -673,7 +673,7 @@ namespace DraveRia
 
             // Both branches differ only in document share: it stays off in mirror mode and on
             // otherwise. Settings are always disabled while a view is shared.
-            if (m_Service.ConferenceControlMode == 0) //mirror mode
+            if (m_Service.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL) //mirror mode
             {
                 imStopAllAction_Enable = true;
                 imAnnotatorAction_Enable = true;

@@ -74,7 +74,7 @@ namespace NSSModel
         private PMJobRunnerManaged m_JobRunner;
         private NSSOfferJob m_pOfferJob = null;
         AutoResetEvent m_CMDReturnEvent = new AutoResetEvent(false);
-        private int m_ConferenceControlMode = 0;
+        private int m_ConferenceControlMode = NSSConferenceControlMode.MODE_FREE_CONTROL;
         AutoResetEvent m_AcquireDisplayViewEvent = new AutoResetEvent(false);
         AutoResetEvent m_ReleaseDisplayViewEvent = new AutoResetEvent(false);
         Dictionary<uint, Object> m_HIDOperations = new Dictionary<uint, Object>();
@@ -427,7 +427,7 @@ namespace NSSModel
             if (m_pOfferJob != null) return 13;
 
             List<NSSHostJoiner> presenters = this.GetCurrentPresenters();
-            if (this.ConferenceControlMode == 0 && presenters.Count >= m_Setting.MaxConcurrentPresenter)
+            if (this.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL && presenters.Count >= m_Setting.MaxConcurrentPresenter)
             {
                 if (m_Setting.OverwriteEnable)
                 {
@@ -451,7 +451,7 @@ namespace NSSModel
                 }
             }
 
-            if (this.ConferenceControlMode != 0) return 14;
+            if (this.ConferenceControlMode != NSSConferenceControlMode.MODE_FREE_CONTROL) return 14;
 
             int DisplayMode = 0;
             int DisplayID = -1;
@@ -504,7 +504,7 @@ namespace NSSModel
             if (m_pOfferJob != null) return 13;
 
             List<NSSHostJoiner> presenters = this.GetCurrentPresenters();
-            if (this.ConferenceControlMode == 0 && presenters.Count >= m_Setting.MaxConcurrentPresenter)
+            if (this.ConferenceControlMode == NSSConferenceControlMode.MODE_FREE_CONTROL && presenters.Count >= m_Setting.MaxConcurrentPresenter)
             {
                 if (m_Setting.OverwriteEnable)
                 {
@@ -589,7 +589,7 @@ namespace NSSModel
 
         public void SendEnterFullViewModeCMD2Admin(uint displayID)
         {
-            if (this.ConferenceControlMode != 1) return;
+            if (this.ConferenceControlMode != NSSConferenceControlMode.MODE_AUTO_CONTROL) return;
 
             NSSHostJoiner joiner = null;
             foreach (var entry in this.m_Joiners)
@@ -615,7 +615,7 @@ namespace NSSModel
 
         public void SendLeaveFullViewModeCMD2Admin()
         {
-            if (this.ConferenceControlMode != 1) return;
+            if (this.ConferenceControlMode != NSSConferenceControlMode.MODE_AUTO_CONTROL) return;
 
             string commandName = "UpdateAdmUIFullScreen";
             Dictionary<string, Object> commandData = new Dictionary<string, Object>();
@@ -1285,7 +1285,7 @@ namespace NSSModel
                 else
                 {
                     this.StopAllMirror();
-                    this.ConferenceControlMode = 0;
+                    this.ConferenceControlMode = NSSConferenceControlMode.MODE_FREE_CONTROL;
                     /* notify all joiners the admin exit and return to mirror mode*/
                     Dictionary<string, Object> commandData = new Dictionary<string, Object>();
                     foreach (var entry in this.m_Joiners)
@@ -1308,7 +1308,7 @@ namespace NSSModel
                 /* joiner become admin */
                 this.m_AdminName = JoinerID;
                 this.StopAllMirror();
-                this.ConferenceControlMode = 1;
+                this.ConferenceControlMode = NSSConferenceControlMode.MODE_AUTO_CONTROL;
                 /* notify other joiners restricted mirror mode are turned on*/
                 Dictionary<string, Object> commandData = new Dictionary<string, Object>();
                 foreach (var entry in this.m_Joiners)
@@ -1320,7 +1320,7 @@ namespace NSSModel
             {
                 /* joiner lose admin status */
                 this.StopAllMirror();
-                this.ConferenceControlMode = 0;
+                this.ConferenceControlMode = NSSConferenceControlMode.MODE_FREE_CONTROL;
                 /* notify all joiners restricted mirror mode are leaved */
                 Dictionary<string, Object> commandData = new Dictionary<string, Object>();
                 foreach (var entry in this.m_Joiners)
@@ -1868,22 +1868,22 @@ namespace NSSModel
 
         public bool SetConferenceControlMode(int mode)
         {
-            if (mode == 0)
+            if (mode == NSSConferenceControlMode.MODE_FREE_CONTROL)
             {
                 switch (this.m_ConferenceControlMode)
                 {
-                    case 0:
+                    case NSSConferenceControlMode.MODE_FREE_CONTROL:
                         return true;
-                    case 1:
+                    case NSSConferenceControlMode.MODE_AUTO_CONTROL:
                         return false;
-                    case 2:
+                    case NSSConferenceControlMode.MODE_GRID_CONTROL:
                         {
                             this.StopAllMirror();
                             PMConferenceHostManaged ConferenceHost = PMConferenceHostManaged.defaultConferenceHost();
                             bool noerr = ConferenceHost.SetHostAsAdmin(false);
                             if (noerr)
                             {
-                                this.ConferenceControlMode = 0;
+                                this.ConferenceControlMode = NSSConferenceControlMode.MODE_FREE_CONTROL;
                                 /* notify all joiners the admin exit and return to mirror mode*/
                                 Dictionary<string, Object> commandData = new Dictionary<string, Object>();
                                 foreach (var entry in this.m_Joiners)
@@ -1901,34 +1901,34 @@ namespace NSSModel
                 }
             }
             else
-                if (mode == 1)
+                if (mode == NSSConferenceControlMode.MODE_AUTO_CONTROL)
                 {
                     switch (this.m_ConferenceControlMode)
                     {
-                        case 0:
+                        case NSSConferenceControlMode.MODE_FREE_CONTROL:
                             this.StopAllMirror();
-                            this.ConferenceControlMode = 1;
+                            this.ConferenceControlMode = NSSConferenceControlMode.MODE_AUTO_CONTROL;
                             return true;
-                        case 1:
+                        case NSSConferenceControlMode.MODE_AUTO_CONTROL:
                             return false;
-                        case 2:
+                        case NSSConferenceControlMode.MODE_GRID_CONTROL:
                             return false;
                         default: return false;
                     }
                 }
                 else
-                    if (mode == 2)
+                    if (mode == NSSConferenceControlMode.MODE_GRID_CONTROL)
                     {
                         switch (this.m_ConferenceControlMode)
                         {
-                            case 0:
+                            case NSSConferenceControlMode.MODE_FREE_CONTROL:
                                 {
                                     this.StopAllMirror();
                                     PMConferenceHostManaged ConferenceHost = PMConferenceHostManaged.defaultConferenceHost();
                                     bool noerr = ConferenceHost.SetHostAsAdmin(true);
                                     if (noerr)
                                     {
-                                        this.ConferenceControlMode = 2;
+                                        this.ConferenceControlMode = NSSConferenceControlMode.MODE_GRID_CONTROL;
                                         /* notify all joiners the conference control mode is turned on */
                                         Dictionary<string, Object> commandData = new Dictionary<string, Object>();
                                         foreach (var entry in this.m_Joiners)
@@ -1942,9 +1942,9 @@ namespace NSSModel
                                         return false;
                                     }
                                 }
-                            case 1:
+                            case NSSConferenceControlMode.MODE_AUTO_CONTROL:
                                 return false;
-                            case 2:
+                            case NSSConferenceControlMode.MODE_GRID_CONTROL:
                                 return true;
                             default:
                                 return false;

@@ -357,9 +357,9 @@ namespace DraveRia
             imSetting.Opacity = imSetting_Enable ? 1.0 : 0.5;
 
             // The conference icon shows the current mode first, as on mouse leave.
-            String conferenceIcon = m_Service.ConferenceControlMode == 0 ? "ConferenceDisable.png" : "ConferenceEnable.png";
+            String conferenceIcon = m_Service.ConferenceControlMode == NSSModel.NSSConferenceControlMode.MODE_FREE_CONTROL ? "ConferenceDisable.png" : "ConferenceEnable.png";
             imConferenceAction.Source = new BitmapImage(new Uri(InitWindow.UiFolder + "ActionShortCut\\" + conferenceIcon, UriKind.Absolute));
-            imConferenceAction.ToolTip = m_Service.ConferenceControlMode == 0 ? imConferenceAction_Tip_Basic : imConferenceAction_Tip_Moderator;
+            imConferenceAction.ToolTip = m_Service.ConferenceControlMode == NSSModel.NSSConferenceControlMode.MODE_FREE_CONTROL ? imConferenceAction_Tip_Basic : imConferenceAction_Tip_Moderator;
 
             String backChannelIcon = "BackchannelEnable_gray.png";
             if (imEnableUsbBackChannelAction_Enable)
