@@ -568,7 +568,7 @@ namespace NSSModel
         {
             Setting.AutoRatio = true;
             Setting.AspectRatio = 0;
-            // The value is set false and then true at 513, so the result is true. With a
+            // The value is set false here and true further down, so the result is true. With a
             // subscriber attached and a previous value of true, OverwriteEnableChanged fires
             // twice: true to false, then false to true.
             Setting.OverwriteEnable = false;

@@ -258,7 +258,7 @@ namespace DraveRia
            {
                //進入全螢幕狀態需要記錄切換訊號, 確保client斷線的狀況下會退出全螢幕
                NSSModel.NSSService service = NSSModel.NSSService.GetDefaultNSSService();
-               // Entering and leaving full view are only reported to the admin in UCControl mode;
+               // Entering and leaving full view are only reported to the admin in restricted mode;
                // MultiView is reported as leaving full view.
                if (service.ConferenceControlMode == (int)PeerMedia.NSS_ConferenceControlMode.NSS_CONFERENCE_CTRLMODE_RESTRICTED)
                {

@@ -81,7 +81,7 @@ namespace DraveRia
         // Process.Start 返回的对象
         public System.Diagnostics.Process AnnotatorProcess;
 
-        // Used by the other OverlayWindow parts and declared nowhere else.
+        // State that the other OverlayWindow pieces share.
         Border m_ActiveButtonBorder = null;
         Border m_CurrentFocusBorder = null;
         NSInformViewInformManaged m_CurrentFocusView = null;
@@ -105,7 +105,7 @@ namespace DraveRia
         // Seconds, as JoinerPreviewer's own default.
         int m_PreviewRefreshInterval = 3;
         int HotZoneTime = 3;
-        // Opaque black, as the borders were drawn here before.
+        // The border foreground: opaque black.
         int Border_ForeColor_A = 255, Border_ForeColor_R = 0, Border_ForeColor_G = 0, Border_ForeColor_B = 0;
         // The toolbar starts in the idle state that SetWallViews and OnConferenceControlModeChanged return it to.
         bool imStopAllAction_Enable = false;
