@@ -1297,7 +1297,10 @@ namespace NSSModel
 
 
             /* notify gui leave */
-            this.JoinerLeaving(this, JoinerID);
+            if (this.JoinerLeaving != null)
+            {
+                this.JoinerLeaving(this, JoinerID);
+            }
         }
 
         private void execJoinerAttributeChanged(string JoinerID, int RoleType)

@@ -729,7 +729,10 @@ namespace NSSModel
             }
 
 
-            m_JoinerLeaving(this, JoinerID);
+            if (m_JoinerLeaving != null)
+            {
+                m_JoinerLeaving(this, JoinerID);
+            }
         }
 
         /// <summary>
