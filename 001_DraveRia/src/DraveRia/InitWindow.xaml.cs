@@ -241,7 +241,7 @@ namespace DraveRia
 
             // More than one process with this name means another instance is already running. Only
             // a user launch asks it to come forward, and only when an instance started with /s
-            // exists, because only a helper-launched instance listens on the socket (see StartAP).
+            // exists, because only an instance started with /s listens on the socket (see StartAP).
             if (processes.Length > 1)
             {
                 // Send cmd to original process - show initwindow
@@ -798,12 +798,16 @@ namespace DraveRia
             (System.Windows.Application.Current as App).AddActivatedHandler(OnAppActivated);
             (System.Windows.Application.Current as App).AddDeactivatedHandler(OnAppDeActivated);
 
-            // Only a helper-launched instance listens for show requests. This matches the check
-            // before SendCommand in the constructor.
+            // Every instance started with /s listens for show requests, including one restarted
+            // with the Restart flag. This matches the check before SendCommand in the constructor.
             if (mLaunchedByHelperService)
             {
                 mActivated = false;
                 // Create a new Thread to listen (socket server)
+                startSocketServer();
+            }
+            else if (Environment.GetCommandLineArgs().Contains("/s"))
+            {
                 startSocketServer();
             }
         }
